@@ -1,0 +1,50 @@
+using UnityEngine;
+
+public class AutoHidePowerUps : MonoBehaviour {
+	
+	float time;
+	TweenPosition[] tweenPosArr;
+	public AudioClip showClip;
+	public AudioClip hideClip;
+	bool isHidden = false;
+	
+	void Start() {
+		tweenPosArr = new TweenPosition[3];
+		int pos = 0;
+		// Slot follows child order, so at most three children; a child without a TweenPosition
+		// leaves a null slot.
+		foreach(Transform child in gameObject.transform) {
+			TweenPosition tPos = child.GetComponent<TweenPosition>();
+			if(tPos != null) {
+				tweenPosArr[pos] = tPos;
+			}
+			pos++;
+		}
+	}
+	
+	void Update() {
+	}
+	
+	public void resetTime() {
+		time = Time.time;
+	}
+	
+	public void showMe() {
+		if(tweenPosArr != null) {
+			isHidden = false;
+			time = Time.time;
+			if(tweenPosArr != null) {
+				foreach(TweenPosition tPos in tweenPosArr) {
+					// Rewind first so every show replays the full reverse slide.
+					tPos.ResetToBeginning();
+					tPos.PlayReverse();
+				}
+			}
+			
+			SoundManager.PlaySoundFX(showClip, 1f);
+		}
+	}
+	
+	public void hideMe() {
+	}
+}
