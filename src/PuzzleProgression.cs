@@ -296,7 +296,7 @@ public class PuzzleProgression
 	{
 		int size=0;
 		
-		if(StateManager.Instance.mode==StateManager.GameMode.EXAM)
+		if(StateManager.Instance.mode==StateManager.PuzzleMode.word)
 		{
 			size = galaxy+3;
 		}else{

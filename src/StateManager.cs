@@ -8,7 +8,7 @@ using System;
 /// </summary>
 public class StateManager
 {
-    public enum PuzzleMode {spatial=0, word};
+    public enum PuzzleMode {spatial=0, word, rotation=spatial, story=spatial};
 
     public const int maxNbGalaxys = 9;
     /// <summary>

@@ -1,0 +1,39 @@
+// Stand-in for UnityEngine.Time (Unity engine): simulated time, advanced only by Engine.Frame (no wall clock).
+namespace UnityEngine
+{
+    public static class Time
+    {
+        internal static double timeD, fixedTimeD;
+        internal static bool inFixed;
+        static float frameDelta;
+
+        public static float time => (float)CurrentTime;
+        public static float deltaTime => inFixed ? fixedDeltaTime : frameDelta;
+        public static float fixedDeltaTime { get; set; } = 0.02f;
+        public static float fixedTime => (float)fixedTimeD;
+        public static float timeScale { get; set; } = 1f;
+        public static int frameCount { get; private set; }
+        public static float realtimeSinceStartup => (float)(frameCount * (double)Engine.FrameTime);
+        public static float unscaledTime => realtimeSinceStartup;
+        public static float unscaledDeltaTime => frameCount > 0 ? Engine.FrameTime : 0f;
+
+        internal static double CurrentTime => inFixed ? fixedTimeD : timeD;
+
+        internal static void Advance()
+        {
+            frameCount++;
+            frameDelta = Engine.FrameTime * timeScale;
+            timeD += frameDelta;
+        }
+
+        internal static void Reset()
+        {
+            timeD = fixedTimeD = 0;
+            inFixed = false;
+            frameDelta = 0f;
+            frameCount = 0;
+            timeScale = 1f;
+            fixedDeltaTime = 0.02f;
+        }
+    }
+}
