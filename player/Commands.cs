@@ -60,9 +60,10 @@ public static class Commands
                 return "key " + key;
             case "type":
                 if (parts.Length < 2) return "usage: type <field> <text>";
-                Engine.TypeInto(parts[1], parts.Length > 2 ? rest.Substring(parts[1].Length).Trim() : "");
+                SplitField(rest, out string field, out string text);
+                Engine.TypeInto(field, text);
                 Engine.Frame();
-                return "typed into " + parts[1];
+                return "typed into " + field;
             case "click":
                 if (rest.Length == 0) return "usage: click <text>";
                 Engine.ClickGuiButton(rest);
@@ -74,6 +75,32 @@ public static class Commands
                 return "quit";
             default: return "unknown command: " + parts[0];
         }
+    }
+
+    /// <summary>Splits "type" arguments: a quoted field, else the longest leading words that name a
+    /// drawn GUI label or field text (labels may have spaces, e.g. First Name), else the first word.</summary>
+    static void SplitField(string rest, out string field, out string text)
+    {
+        if (rest.StartsWith("\"") && rest.IndexOf('"', 1) > 0)
+        {
+            int q = rest.IndexOf('"', 1);
+            field = rest.Substring(1, q - 1);
+            text = rest.Substring(q + 1).Trim();
+            return;
+        }
+        string[] w = rest.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+        for (int k = w.Length - 1; k >= 1; k--)
+        {
+            string candidate = string.Join(" ", w, 0, k);
+            if (Engine.Gui.Any(e => e.Text == candidate))
+            {
+                field = candidate;
+                text = string.Join(" ", w, k, w.Length - k);
+                return;
+            }
+        }
+        field = w[0];
+        text = string.Join(" ", w, 1, w.Length - 1);
     }
 
     // ---------------------------------------------------------------- show
@@ -128,9 +155,11 @@ public static class Commands
         }
         if (button != null && button.gameObject.activeInHierarchy)
         {
+            string path = Path(button.gameObject);
+            if (!button.isEnabled) return "button " + path + " is disabled (" + method + ")";
             EventDelegate.Execute(button.onClick);
             Engine.Frame();
-            return "pressed " + Path(button.gameObject) + " (" + method + ")";
+            return "pressed " + path + " (" + method + ")";
         }
         foreach (GameObject g in Engine.AllGameObjects())
         {
@@ -146,9 +175,10 @@ public static class Commands
                     if (arg == null && ps.Length == 0) args = new object[0];
                     else if (arg != null && ps.Length == 1 && TryConvert(arg, ps[0].ParameterType, out object v)) args = new[] { v };
                     else continue;
+                    string done = "called " + mb.GetType().Name + "." + method + (arg != null ? "(" + arg + ")" : "()") + " on " + Path(g);
                     m.Invoke(mb, args);
                     Engine.Frame();
-                    return "called " + mb.GetType().Name + "." + method + (arg != null ? "(" + arg + ")" : "()") + " on " + Path(g);
+                    return done;
                 }
             }
         }
@@ -211,6 +241,7 @@ public static class Commands
     {
         GameObject go = Target(name, out string err);
         if (err != null) return err;
+        string path = Path(go);
         Vector2 p = ScreenPoint(go);
         TapGesture g = new TapGesture { Position = p, StartPosition = p, Selection = go, Fingers = Fingers(p, p),
                                         State = GestureRecognitionState.Recognized, Taps = twice ? 2 : 1 };
@@ -223,7 +254,7 @@ public static class Commands
         }
         Engine.Frame();
         FingerGestures.Touches = new FingerGestures.FingerList();
-        return (twice ? "double tapped " : "tapped ") + Path(go);
+        return (twice ? "double tapped " : "tapped ") + path;
     }
 
     const int Steps = 10;
@@ -232,6 +263,7 @@ public static class Commands
     {
         GameObject go = Target(name, out string err);
         if (err != null) return err;
+        string path = Path(go);
         Camera cam = Camera.main;
         if (cam == null) return "no main camera";
         Vector2 start = ScreenPoint(go);
@@ -259,13 +291,14 @@ public static class Commands
         Send(go, "OnDrag", g);
         Engine.Frame();
         FingerGestures.Touches = new FingerGestures.FingerList();
-        return "dragged " + Path(go) + " to (" + F(x) + ", " + F(y) + ")";
+        return "dragged " + path + " to (" + F(x) + ", " + F(y) + ")";
     }
 
     static string Twist(string name, float deg)
     {
         GameObject go = Target(name, out string err);
         if (err != null) return err;
+        string path = Path(go);
         Vector2 p = ScreenPoint(go);
         TwistGesture g = new TwistGesture { Selection = go, Position = p, StartPosition = p, Fingers = Fingers(p, p),
                                             Phase = ContinuousGesturePhase.Started };
@@ -284,7 +317,7 @@ public static class Commands
         Send(go, "OnTwist", g);
         Engine.Frame();
         FingerGestures.Touches = new FingerGestures.FingerList();
-        return "twisted " + Path(go) + " by " + F(deg);
+        return "twisted " + path + " by " + F(deg);
     }
 
     /// <summary>Pinch by cm (positive spreads the fingers) to every active object that takes OnPinch.</summary>

@@ -28,6 +28,9 @@ public static class Scene1Intro
         light.GetComponent<Light>().type = LightType.Point;
         GameObject planetGreen = SceneKit.Make("PlanetGreen", null, typeof(MeshRenderer), typeof(BoxCollider), typeof(RotateOnDrag));
         planetGreen.transform.position = new Vector3(7.5f, 8.5f, 20);
+        Rigidbody spin = planetGreen.AddComponent<Rigidbody>(); // RotateOnDrag turns a body by torque
+        spin.useGravity = false;
+        spin.angularDrag = 0.5f;
         GameObject planetYellow = SceneKit.Make("PlanetYellow", null, typeof(MeshRenderer), typeof(BoxCollider));
         planetYellow.transform.position = new Vector3(-5.8f, -1.5f, 20);
         GameObject[] shipPrefabs = { SceneKit.MeshPrefab("Cruiser"), SceneKit.MeshPrefab("Fighter"), SceneKit.MeshPrefab("Freighter") };
@@ -55,7 +58,6 @@ public static class Scene1Intro
         managerGo.AddComponent<ManagerEffects>();
 
         GameObject panelPlay = SceneKit.Panel("PanelPlay", ui);
-        SceneKit.Label("LabelTitle", panelPlay.transform, "Super Puzzle Galaxy");
         SceneKit.Button("BtnPlay", panelPlay.transform, "Play", m, "pickDifficulty");
         SceneKit.Button("BtnOptions", panelPlay.transform, "Options", m, "options");
         GameObject btnCredits = SceneKit.Button("BtnCredits", panelPlay.transform, "Credits", m, "credits");

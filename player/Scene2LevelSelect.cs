@@ -30,6 +30,9 @@ public static class Scene2LevelSelect
         // the universe: galaxy buttons in a horizontal scroll view
         GameObject panelUniverse = SceneKit.Panel("PanelUniverse", ui);
         GameObject universe = SceneKit.Make("Universe", panelUniverse.transform, typeof(UIPanel), typeof(UIScrollView));
+        // the clip window starts centred on galaxy 1 (each galaxy is 272 wide; galaxy g is selected
+        // while the offset is in [68 + 272 (g-1), 340 + 272 (g-1)))
+        universe.GetComponent<UIPanel>().clipOffset = new Vector2(204, 0);
         UIButton[] galaxies = new UIButton[9];
         for (int i = 0; i < 9; i++)
         {
