@@ -1,0 +1,57 @@
+using UnityEngine;
+using Xunit;
+
+public class RulesTests
+{
+    [Fact]
+    public void PuzzleIsWonOnlyWhenEveryFrameCellIsCovered()
+    {
+        Harness.Boot("3game");
+        Harness.Do("wait 5");
+        PuzzleGenerate gen = Harness.Manager<PuzzleGenerate>();
+        Assert.True(gen.frame);
+        Assert.NotEmpty(gen.shapes);
+        Assert.True(StateManager.Instance.isPlaying);
+        Assert.False(gen.isSuccess());
+
+        for (int i = 0; i < gen.shapes.Count; i++)
+        {
+            GameObject shape = gen.shapes[i];
+            shape.transform.position = gen.getPositionInFrame();
+            shape.transform.rotation = Quaternion.identity;
+            shape.GetComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezeAll;
+            Assert.Equal(i == gen.shapes.Count - 1, gen.isSuccess());
+        }
+    }
+
+    [Fact]
+    public void StarsFollowEnergyFromTimeAndMoves()
+    {
+        StateManager s = StateManager.Instance;
+        s.timePlayed = 120; s.movesDone = 20;           // 10 - 1 - 2
+        Assert.Equal(7f, PuzzleProgression.calculateEnergy());
+        Assert.Equal(2, PuzzleProgression.calculateStars());
+        s.timePlayed = 20; s.movesDone = 11;            // under half a minute costs nothing: 8.9
+        Assert.Equal(2, PuzzleProgression.calculateStars());
+        s.movesDone = 5;                                // 9.5
+        Assert.Equal(3, PuzzleProgression.calculateStars());
+        s.timePlayed = 1200; s.movesDone = 0;           // 0
+        Assert.Equal(0, PuzzleProgression.calculateStars());
+    }
+
+    [Fact]
+    public void RankRisesWithClearedPuzzlesUpTo17()
+    {
+        StateManager s = StateManager.Instance;
+        Assert.Equal(5, s.calculateRank(40, 340));
+        Assert.Equal(1, s.calculateRank(0, 340));
+        Assert.Equal(17, s.calculateRank(340, 340));
+        Assert.Equal(4, s.calculateRank(39, 340));
+        Assert.Equal(0, s.calculateHowMuchLeftToNextRank(40, 340, 5));   // 40 cleared reached rank 5
+        int left = s.calculateHowMuchLeftToNextRank(42, 340, 5);
+        Assert.True(left > 0);
+        Assert.Equal(5, s.calculateRank(42 + left - 1, 340));
+        Assert.Equal(6, s.calculateRank(42 + left, 340));
+        Assert.Equal(-1, s.calculateHowMuchLeftToNextRank(339, 340, 17));
+    }
+}
