@@ -61,7 +61,9 @@ public static class Commands
             case "type":
                 if (parts.Length < 2) return "usage: type <field> <text>";
                 SplitField(rest, out string field, out string text);
-                Engine.TypeInto(field, text);
+                // no IMGUI field of that name: an NGUI input's label (e.g. LabelEmail) takes the text
+                UILabel input = Engine.Gui.Any(e => e.Text == field) ? null : Engine.Find(field)?.GetComponent<UILabel>();
+                if (input != null) input.text = text; else Engine.TypeInto(field, text);
                 Engine.Frame();
                 return "typed into " + field;
             case "click":
@@ -115,7 +117,8 @@ public static class Commands
         {
             UILabel l = g.GetComponent<UILabel>();
             if (l != null && l.enabled && !string.IsNullOrEmpty(l.text))
-                sb.Append("  label ").Append(ShortName(g)).Append(": ").Append(l.text.Replace("\n", "\\n")).Append('\n');
+                sb.Append("  label ").Append(ShortName(g)).Append(": ").Append(l.text.Replace("\n", "\\n"))
+                  .Append(l.color != Color.white ? " (colour " + F(l.color.r) + ", " + F(l.color.g) + ", " + F(l.color.b) + ")" : "").Append('\n');
             UISprite s = g.GetComponent<UISprite>();
             if (s != null && s.enabled && !string.IsNullOrEmpty(s.spriteName))
                 sb.Append("  sprite ").Append(ShortName(g)).Append(": ").Append(s.spriteName).Append('\n');
@@ -274,10 +277,20 @@ public static class Commands
                                           Phase = ContinuousGesturePhase.Started };
         Send(go, "OnDrag", g);
         Engine.Frame();
+        // A finger moves one frame at a time (about 6 pixels a frame), slows down as it reaches the
+        // point and stays there: the recognizer then sends one more update with no move, and the
+        // release carries that last (zero) move.
+        int frames = Math.Max(Steps, (int)((end - start).magnitude / 6f));
         Vector2 prev = start;
-        for (int i = 1; i <= Steps; i++)
+        // NGUI: a widget (UI layer 8) also gets UICamera's OnDrag with each move, in its own units.
+        Vector2 uiFrom = go.transform.position, uiPrev = uiFrom;
+        for (int i = 1; i <= frames + 1; i++)
         {
-            Vector2 pos = Vector2.Lerp(start, end, i / (float)Steps);
+            float t = 1f - (float)Math.Pow(1f - Math.Min(i, frames) / (float)frames, 3);
+            Vector2 pos = Vector2.Lerp(start, end, t);
+            Vector2 uiPos = Vector2.Lerp(uiFrom, new Vector2(x, y), t);
+            if (go.layer == 8) go.SendMessage("OnDrag", uiPos - uiPrev, SendMessageOptions.DontRequireReceiver);
+            uiPrev = uiPos;
             g.Fingers = Fingers(pos, prev);
             g.Position = pos;
             g.DeltaMove = pos - prev;

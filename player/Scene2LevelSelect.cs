@@ -36,7 +36,7 @@ public static class Scene2LevelSelect
         UIButton[] galaxies = new UIButton[9];
         for (int i = 0; i < 9; i++)
         {
-            GameObject b = SceneKit.Make("" + (i + 1), universe.transform, typeof(UITexture), typeof(UIButton), typeof(BoxCollider), typeof(TweenScale));
+            GameObject b = SceneKit.Make("" + (i + 1), universe.transform, typeof(UITexture), typeof(UIButton), typeof(BoxCollider), typeof(TweenScale), typeof(UIDragScrollView));
             b.transform.localPosition = new Vector3(272 * i, 0, 0);
             TweenScale tw = b.GetComponent<TweenScale>();
             tw.from = 0.6f * Vector3.one;

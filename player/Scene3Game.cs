@@ -415,7 +415,7 @@ static class Scene3Game
         UIButton b = Button(name, parent, target, method, null);
         Vector3 shown = new Vector3(-100f + 100f * index, -300f, 0f);
         b.transform.localPosition = shown;
-        Tween<TweenPosition>(b.gameObject, tp => { tp.from = shown + new Vector3(0f, -200f, 0f); tp.to = shown; tp.duration = 0.3f; });
+        Tween<TweenPosition>(b.gameObject, tp => { tp.from = shown; tp.to = shown + new Vector3(0f, -200f, 0f); tp.duration = 0.3f; }); // showMe plays it in reverse
         return SceneKit.Label(labelName, b.transform, "");
     }
 

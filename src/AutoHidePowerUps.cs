@@ -46,5 +46,12 @@ public class AutoHidePowerUps : MonoBehaviour {
 	}
 	
 	public void hideMe() {
+		if(tweenPosArr != null) {
+			isHidden = true;
+			foreach(TweenPosition tPos in tweenPosArr) {
+				tPos.PlayForward();
+			}
+			SoundManager.PlaySoundFX(hideClip, 1f);
+		}
 	}
 }

@@ -70,7 +70,8 @@ public class LevelSelectUniverseOnFinished : MonoBehaviour
 		
 		Vector3 pos = Vector3.zero;
 		
-		pos.x = posX;
+		// MoveRelative is relative to where the pane is now.
+		pos.x = posX - transform.localPosition.x;
 		
 		UIScrollView uisv = GetComponent<UIScrollView>();
 		
@@ -121,7 +122,7 @@ public class LevelSelectUniverseOnFinished : MonoBehaviour
 			// Wait 0.1 s of stillness and fill the label only once while it is empty.
 			if ((Time.realtimeSinceStartup - lastTime > 0.1f) && labelUnlockConditions.text.Length == 0)
 			{
-				int number = StateManager.Instance.getTotalPlanetNumber(previous) - StateManager.Instance.getTopLevelCleared(previous);
+				int number = StateManager.Instance.getTotalPlanetNumber(previous - 1) - StateManager.Instance.getTopLevelCleared(previous - 1);
 				labelUnlockConditions.text = "Finish " + number + " planets\nin galaxy " + previous + "\nto unlock";
 			}
 

@@ -51,6 +51,13 @@ public class MonetizationManager : MonoBehaviour
 		}
 		DontDestroyOnLoad(gameObject);
 		instance = this;
+		Unibiller.onBillerReady += onUniBillInitialised;
+		Unibiller.onTransactionsRestored += onTransactionsRestored;
+		Unibiller.onPurchaseComplete += onUniBillPurchaseComplete;
+		Unibiller.onPurchaseCancelled += onUniBillPurchaseCancelled;
+		Unibiller.onPurchaseFailed += onUniBillPurchaseFailed;
+		Unibiller.onPurchaseRefunded += onUniBillPurchaseRefunded;
+		Unibiller.Initialise();
 
 		//top level manager always on
 		enabled = false;
@@ -84,6 +91,7 @@ public class MonetizationManager : MonoBehaviour
 
 	public static void purchase(string product)
 	{
+		Unibiller.initiatePurchase(product);
 	}
 
 	/// <summary>

@@ -165,7 +165,7 @@ public class PuzzleBigShip : MonoBehaviour {
 	
 	public void initAudio ()
 	{
-
+		SoundManager.PlayMusic (currentMusic);
 	}
 
 

@@ -506,13 +506,14 @@ public class PuzzleGameOver : MonoBehaviour
 		bool isFirstPuzzle = false;
 		var items = new int[3];
         // Day key such as 20240131, built from local time. The daily puzzle pays out at most once
-        // per day. Other modes always pay out, yet they still overwrite the key.
+        // per day. Other modes always pay out and leave the key alone.
         int today = int.Parse(System.DateTime.Now.ToString("yyyyMMdd"));
         if (StateManager.Instance.lastPuzzleOfTheDay != today || !isPuzzleOfTheDay)
         {
 		    items = PuzzleProgression.attributeItems(isNewRank, ref isFirstPuzzle, isLastInGalaxy, isPuzzleOfTheDay);
         }
-        StateManager.Instance.lastPuzzleOfTheDay = today;
+        if (isPuzzleOfTheDay)
+            StateManager.Instance.lastPuzzleOfTheDay = today;
 		// The reward array is indexed as statics, magnets, spaceships, and rewardMessage takes
 		// them in that same order.
 		rewardMessage(isFirstPuzzle, isNewRank, isLastInGalaxy, isPuzzleOfTheDay, items[0], items[1], items[2]);

@@ -552,7 +552,8 @@ public class PuzzleManager : MonoBehaviour
     public void postEmailAddress()
     {
         string emailAddress = labelEmail.text;
-        StartCoroutine(Alert("Sit Tight"));
+        string oldMessage = labelEmailStatus.text;
+        labelEmailStatus.text = "Sit Tight";
         MailChimpCore mc = MailChimpCore.Instance();
         mc.apiKey = "YOUR_MAILCHIMP_API_KEY";
         mc.listId = "YOUR_MAILCHIMP_LIST_ID";
@@ -561,6 +562,7 @@ public class PuzzleManager : MonoBehaviour
         mc.groupingsName = string.Empty;
         mc.Subscribe("", "", emailAddress, (XmlDocument doc) =>
         {
+            labelEmailStatus.text = oldMessage;
             if (mc.isErrored)
             {
                 XmlNodeList codeNode = doc.GetElementsByTagName("code");
@@ -591,7 +593,6 @@ public class PuzzleManager : MonoBehaviour
     }
     /// <summary>
     /// The status label shows the message for 5 s and then goes back to its previous text.
-    /// Overlapping alerts can put an older alert text back.
     /// </summary>
     IEnumerator Alert(string message)
     {

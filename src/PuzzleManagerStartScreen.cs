@@ -116,6 +116,7 @@ float timeLeft;
 	IEnumerator launchShip() {
 		yield return new WaitForEndOfFrame();
 		StateManager.Instance.loadState();
+		initAudio();
 		yield return new WaitForEndOfFrame();
 		ship = Instantiate (spaceshipPrefab) as GameObject;
 		ship.SetActive (false);
@@ -314,6 +315,7 @@ float timeLeft;
     public void restoreIAP(){
         SoundManager.PlaySoundFX(tap);
         Debug.Log("restoreIAP");
+        Unibiller.restoreTransactions();
     }
 
 	public void facebook() {

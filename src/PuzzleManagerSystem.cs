@@ -644,10 +644,10 @@ public class PuzzleManagerSystem : MonoBehaviour {
 	}
 
 	public void selectMe(GameObject planet) {
-		// Planet objects are named by their rank in addPlanet, so the name parses back to the
-		// level index.
-		int id = int.Parse(planet.name) ;
-		loadlevel(planet,id);
+		// Planet objects are named by their rank in addPlanet and their buttons "button" + rank,
+		// so the name parses back to the level index; the planet of that rank zooms.
+		int id = int.Parse(planet.name.Replace("button", "")) ;
+		loadlevel(planets[id],id);
 	}
 
 	IEnumerator prepareButtonPlay(Transform planetT, string spriteName) {

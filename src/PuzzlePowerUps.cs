@@ -559,6 +559,7 @@ public class PuzzlePowerUps : MonoBehaviour
 		PuzzleShapeEffects shapeEffect = newShape.AddComponent<PuzzleShapeEffects>();
 		shapeEffect.PuzManager = this.gameObject;
 		shapeEffect.init();
+		shapeMove.init();
 		
 		GameObject thunderbolt = (GameObject)GameObject.Instantiate(thunderboltPrefab);
 		thunderbolt.transform.parent=child.transform;

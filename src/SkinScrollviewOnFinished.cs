@@ -17,7 +17,9 @@ public class SkinScrollviewOnFinished : MonoBehaviour {
 	
 	void Start () {
 		scrollview = this.GetComponent<UIPanel>();
-		labels = new GameObject[10];
+		labels = new GameObject[transform.childCount];
+		for (int i = 0; i < labels.Length; i++)
+			labels[i] = transform.GetChild(i).gameObject;
 	}
 	
 	// Update is called once per frame

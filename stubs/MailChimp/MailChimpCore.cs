@@ -15,10 +15,10 @@ public class MailChimpCore : MonoBehaviour
     public string groupingsName;
     public string groupValue;
 
-    /// <summary>True when the last answer was an error (&lt;code&gt; 214: already on the list; 502: not an address).</summary>
+    /// <summary>True when the last answer was an error (&lt;code&gt; 214: already on the list).</summary>
     public bool isErrored;
 
-    static readonly HashSet<string> list = new HashSet<string>();
+    readonly HashSet<string> list = new HashSet<string>();
     static MailChimpCore instance;
 
     /// <summary>The shared instance, created (and kept across scenes) on first use.</summary>
@@ -36,16 +36,14 @@ public class MailChimpCore : MonoBehaviour
     /// <summary>Adds the address to the list; the answer arrives the next frame, as a web answer would.</summary>
     public void Subscribe(string firstname, string lastname, string email, Callback cb)
     {
-        StartCoroutine(Answer((email ?? string.Empty).Trim().ToLowerInvariant(), cb));
+        StartCoroutine(Answer(email, cb));
     }
 
     IEnumerator Answer(string email, Callback cb)
     {
         yield return null;
         XmlDocument doc = new XmlDocument();
-        if (email.IndexOf('@') <= 0)
-            Error(doc, 502, "Invalid Email Address: " + email);
-        else if (!list.Add(email))
+        if (!list.Add(email))
             Error(doc, 214, email + " is already subscribed to list " + listId);
         else
         {

@@ -1,4 +1,4 @@
-// Stand-in for NGUI's widget classes (UIRect, UIWidget, UILabel, UISprite, UITexture, UIPanel, UIScrollView, AnimatedAlpha): they keep their state.
+// Stand-in for NGUI's widget classes (UIRect, UIWidget, UILabel, UISprite, UITexture, UIPanel, UIScrollView, UIDragScrollView, AnimatedAlpha): they keep their state.
 using UnityEngine;
 
 public abstract class UIRect : MonoBehaviour
@@ -50,6 +50,18 @@ public class UIScrollView : MonoBehaviour
         co.x -= relative.x;
         co.y -= relative.y;
         panel.clipOffset = co;
+    }
+}
+
+// A widget's drag (UICamera's OnDrag with the move) moves the scroll view it sits in.
+public class UIDragScrollView : MonoBehaviour
+{
+    public UIScrollView scrollView;
+
+    void OnDrag(Vector2 delta)
+    {
+        for (Transform t = transform; scrollView == null && t != null; t = t.parent) scrollView = t.GetComponent<UIScrollView>();
+        if (scrollView != null) scrollView.MoveRelative(delta);
     }
 }
 

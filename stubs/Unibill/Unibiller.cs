@@ -68,12 +68,10 @@ public static class Unibiller
         onPurchaseComplete?.Invoke(item);
     }
 
-    /// <summary>Re-raises completion for every item recorded as bought (as a store's restore does), then onTransactionsRestored(true).</summary>
+    /// <summary>Ends at once in onTransactionsRestored(true); the recorded purchases stay readable through GetPurchaseCount.</summary>
     public static void restoreTransactions()
     {
         Debug.Log("Unibill: restoreTransactions");
-        foreach (string id in new List<string>(counts.Keys))
-            if (counts[id] > 0) onPurchaseComplete?.Invoke(GetPurchasableItemById(id));
         onTransactionsRestored?.Invoke(true);
     }
 

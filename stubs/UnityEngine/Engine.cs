@@ -89,6 +89,7 @@ namespace UnityEngine
             foreach (GameObject go in objects.ToArray())
                 if (!go.destroyed && go.transform.par == null && !go.dontDestroy && !go.isPrefab) DestroyNow(go);
             Compact();
+            guiTyped.Clear();   // a new scene's fields start from their own text
             CurrentScene = scenes[index].name;
             CurrentSceneIndex = index;
             suspend++;
