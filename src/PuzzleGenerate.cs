@@ -431,8 +431,8 @@ public class PuzzleGenerate : MonoBehaviour
             puzzleParams = PuzzleGenerateParameters.create(size_x, size_y, listMaterial.Count, isDemo, isWords);
             if (puzzleParams == null)
             {
-                // Reseeds from elapsed time and the try count so a retry does not repeat the same failing draw.
-                UnityEngine.Random.seed = (int)(Time.realtimeSinceStartup * 100000f) + tryAgain;
+                // Reseeds from elapsed time so a retry does not repeat the same failing draw.
+                UnityEngine.Random.seed = (int)(Time.realtimeSinceStartup * 100000f);
 
                 Debug.LogError("isWords="+isWords+" size="+size_x+","+size_y);
                 // Moves each side into the range 6..9 before the next attempt. Sizes of 5 or less

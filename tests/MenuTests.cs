@@ -100,7 +100,7 @@ public class MenuTests
         Assert.True(Engine.Find("SpaceShip").activeInHierarchy && Engine.Find("Asteroid").activeInHierarchy);
         Harness.Do("wait 10");
         Assert.False(Engine.Find("SpaceShip").activeInHierarchy);
-        Assert.Equal(S.getTotalPlanetNumber(0), Engine.Find("Planets").transform.childCount);
+        Assert.Equal(System.Math.Min(S.getTotalPlanetNumber(0), 40), Engine.Find("Planets").transform.childCount);   // 8 rows of 5
         Assert.True(Engine.Find("button0").activeInHierarchy);
         Assert.False(Engine.Find("button1").activeInHierarchy);
 

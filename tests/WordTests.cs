@@ -33,6 +33,15 @@ public class WordTests
     /// <summary>Drags a shape so that its position lands on the world point (the finger holds it half a unit above).</summary>
     static void DragTo(GameObject shape, Vector3 p) => Harness.Do("drag /" + shape.name + " " + F(p.x) + " " + F(p.y - 0.5f));
 
+    /// <summary>Drags every loose shape there until all are placed (one dropped on a loose shape is pushed off).</summary>
+    static void DragAllTo(PuzzleGenerate gen, Vector3 p)
+    {
+        for (int pass = 0; pass < 3; pass++)
+            foreach (GameObject shape in gen.shapes.Where(s => s.GetComponent<Rigidbody>().constraints != RigidbodyConstraints.FreezeAll).ToList())
+                DragTo(shape, p);
+        Harness.Do("wait 2");
+    }
+
     /// <summary>The rows of placed tiles, bottom to top, each its letter labels from left to right.</summary>
     static UILabel[][] Rows(PuzzleGenerate gen) =>
         Tiles(gen).GroupBy(t => Mathf.RoundToInt(2f * t.position.y)).OrderBy(g => g.Key)
@@ -70,11 +79,8 @@ public class WordTests
         // its place through the frame's centre, so each row reads another row backwards.
         Vector3 mirror = 2f * gen.getCenterOfFrame() - gen.getPositionInFrame();
         foreach (GameObject shape in gen.shapes.ToList())
-        {
             Harness.Do("tap /" + shape.name, "wait 1", "tap /" + shape.name, "wait 1");
-            DragTo(shape, mirror);
-        }
-        Harness.Do("wait 2");
+        DragAllTo(gen, mirror);
         Assert.All(gen.shapes, s => Assert.Equal(RigidbodyConstraints.FreezeAll, s.GetComponent<Rigidbody>().constraints));
         UILabel[][] rows = Rows(gen);
         Assert.Equal(gen.size_y, rows.Length);
@@ -93,8 +99,7 @@ public class WordTests
     public void RightPlacementWins()
     {
         PuzzleGenerate gen = PlayWordPlanet();
-        foreach (GameObject shape in gen.shapes.ToList())
-            DragTo(shape, gen.getPositionInFrame());
+        DragAllTo(gen, gen.getPositionInFrame());
         Assert.All(Rows(gen), row => Assert.True(IsWord(string.Concat(row.Select(l => l.text)))));
         Harness.Do("wait 20");
         Assert.StartsWith("Next planet is", Harness.Manager<PuzzleManager>().labelGameOverTitle.text);

@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.Time (Unity engine): simulated time, advanced only by Engine.Frame (no wall clock).
+// Stand-in for UnityEngine.Time (Unity engine): simulated time, advanced only by Engine.Frame (no wall clock);
+// real time also passes while the scripts compute: each read of it takes 0.1 ms.
 namespace UnityEngine
 {
     public static class Time
@@ -6,6 +7,7 @@ namespace UnityEngine
         internal static double timeD, fixedTimeD;
         internal static bool inFixed;
         static float frameDelta;
+        static double realD;
 
         public static float time => (float)CurrentTime;
         public static float deltaTime => inFixed ? fixedDeltaTime : frameDelta;
@@ -13,7 +15,7 @@ namespace UnityEngine
         public static float fixedTime => (float)fixedTimeD;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
-        public static float realtimeSinceStartup => (float)(frameCount * (double)Engine.FrameTime);
+        public static float realtimeSinceStartup => (float)(realD = System.Math.Max(frameCount * (double)Engine.FrameTime, realD + 1e-4));
         public static float unscaledTime => realtimeSinceStartup;
         public static float unscaledDeltaTime => frameCount > 0 ? Engine.FrameTime : 0f;
 
@@ -32,6 +34,7 @@ namespace UnityEngine
             inFixed = false;
             frameDelta = 0f;
             frameCount = 0;
+            realD = 0;
             timeScale = 1f;
             fixedDeltaTime = 0.02f;
         }
