@@ -33,6 +33,15 @@ public class WordTests
     /// <summary>Drags a shape so that its position lands on the world point (the finger holds it half a unit above).</summary>
     static void DragTo(GameObject shape, Vector3 p) => Harness.Do("drag /" + shape.name + " " + F(p.x) + " " + F(p.y - 0.5f));
 
+    /// <summary>Taps every shape until it stands at that angle (word shapes are scattered turned; a tap on
+    /// a shape lying over the frame snaps it instead).</summary>
+    static void TurnAllTo(PuzzleGenerate gen, float angle)
+    {
+        foreach (GameObject shape in gen.shapes.ToList())
+            for (int n = 0; n < 5 && Mathf.Abs(Mathf.DeltaAngle(shape.transform.eulerAngles.z, angle)) > 1f; n++)
+                Harness.Do("tap /" + shape.name, "wait 1");
+    }
+
     /// <summary>Drags every loose shape there until all are placed (one dropped on a loose shape is pushed off).</summary>
     static void DragAllTo(PuzzleGenerate gen, Vector3 p)
     {
@@ -75,11 +84,10 @@ public class WordTests
     public void WrongPlacementTurnsItsRowsRedAndDoesNotWin()
     {
         PuzzleGenerate gen = PlayWordPlanet();
-        // The whole solution turned half a turn: every shape tapped twice and dropped at the mirror of
-        // its place through the frame's centre, so each row reads another row backwards.
+        // The whole solution turned half a turn: every shape tapped to 180 degrees and dropped at the
+        // mirror of its place through the frame's centre, so each row reads another row backwards.
         Vector3 mirror = 2f * gen.getCenterOfFrame() - gen.getPositionInFrame();
-        foreach (GameObject shape in gen.shapes.ToList())
-            Harness.Do("tap /" + shape.name, "wait 1", "tap /" + shape.name, "wait 1");
+        TurnAllTo(gen, 180f);
         DragAllTo(gen, mirror);
         Assert.All(gen.shapes, s => Assert.Equal(RigidbodyConstraints.FreezeAll, s.GetComponent<Rigidbody>().constraints));
         UILabel[][] rows = Rows(gen);
@@ -99,6 +107,7 @@ public class WordTests
     public void RightPlacementWins()
     {
         PuzzleGenerate gen = PlayWordPlanet();
+        TurnAllTo(gen, 0f);
         DragAllTo(gen, gen.getPositionInFrame());
         Assert.All(Rows(gen), row => Assert.True(IsWord(string.Concat(row.Select(l => l.text)))));
         Harness.Do("wait 20");
