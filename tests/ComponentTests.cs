@@ -110,7 +110,7 @@ public class ComponentTests
     }
 
     [Fact]
-    public void GameGravityShadowsSelectionLightAndPowerUps()
+    public void GameGravityWallsShadowsSelectionLightAndPowerUps()
     {
         Harness.Boot("3game");
         Harness.Do("wait 3");
@@ -133,6 +133,16 @@ public class ComponentTests
         Assert.Equal(0.5f, sides[2].color.r, 3);   // top
         Assert.Equal(1f, sides[1].color.r, 3);     // left
         Assert.Equal(0f, sides[3].color.r, 3);     // right
+
+        // a body thrown at a wall is halved on contact, once
+        GameObject wall = Engine.Find("WallLeft"), body = new GameObject("Body");
+        body.AddComponent<BoxCollider>();
+        Rigidbody rb = body.AddComponent<Rigidbody>();
+        rb.useGravity = false;
+        body.transform.position = wall.transform.position + new Vector3(8f, 0f, 0f);
+        rb.velocity = new Vector3(-4f, 0f, 0f);
+        Harness.Do("wait 3");
+        Assert.Equal(-2f, rb.velocity.x, 3);
 
         string screen = Harness.Do("call showMe", "show");
         Assert.Contains("effect: showClip", screen);
