@@ -7,10 +7,6 @@ using UnityEngine;
 
 static class Scene3Game
 {
-    /// <summary>Tile colours: one material per colour in each of materials1/3/4/5 (colour indexes
-    /// from PuzzleGenerateParameters run 0..count-1; colorFromTexture needs at least three).</summary>
-    internal const int ColourCount = 8;
-
     /// <summary>NGUI widgets sit on layer 8 (PuzzleManagerSystem treats layer 8 as UI).</summary>
     internal const int UILayer = 8;
 
@@ -61,16 +57,16 @@ static class Scene3Game
         uiCamera.orthographicSize = 1f;
 
         // in-game panel: top bar, power-ups, explanations, congrats, tutorial robot
-        GameObject panelInGame = Panel("PanelInGame", ui);
+        GameObject panelInGame = SceneKit.Panel("PanelInGame", ui);
         Transform ig = panelInGame.transform;
         UITexture texturePlanetLevel = SceneKit.Make("TexturePlanetLevel", ig, typeof(UITexture)).GetComponent<UITexture>();
         UILabel labelLevel = SceneKit.Label("LabelLevel", ig, "");
         UILabel labelLevel2 = SceneKit.Label("LabelLevel2", ig, "");
-        UISprite spriteEnergyProgress = Sprite("SpriteEnergyProgress", ig, "Progress10");
+        UISprite spriteEnergyProgress = SceneKit.Sprite("SpriteEnergyProgress", ig, "Progress10");
         UILabel labelEnergy = SceneKit.Label("LabelEnergy", ig, " ");
-        UISprite spriteEnergyStar1 = Sprite("SpriteEnergyStar1", ig, "icon_star");
-        UISprite spriteEnergyStar2 = Sprite("SpriteEnergyStar2", ig, "empty_star");
-        UISprite spriteEnergyStar3 = Sprite("SpriteEnergyStar3", ig, "empty_star");
+        UISprite spriteEnergyStar1 = SceneKit.Sprite("SpriteEnergyStar1", ig, "icon_star");
+        UISprite spriteEnergyStar2 = SceneKit.Sprite("SpriteEnergyStar2", ig, "empty_star");
+        UISprite spriteEnergyStar3 = SceneKit.Sprite("SpriteEnergyStar3", ig, "empty_star");
         GameObject buttonPause = Button("ButtonPause", ig, manager, "pause", "Pause").gameObject;
 
         // three power-up buttons; each label's parent is its button (hidden at count 0)
@@ -106,10 +102,10 @@ static class Scene3Game
         Button("ButtonOKInstructions", spriteRobInstructions.transform, tutorial, "OKinstructionsFinished", "OK");
 
         // letters of word puzzles (PuzzleGenerate.lettersPanel == PuzzleManager.panelLetters)
-        GameObject panelLetters = Panel("PanelLetters", ui);
+        GameObject panelLetters = SceneKit.Panel("PanelLetters", ui);
 
         // pause panel, with the options and the newsletter box
-        GameObject panelPause = Panel("PanelPause", ui);
+        GameObject panelPause = SceneKit.Panel("PanelPause", ui);
         Transform pp = panelPause.transform;
         SceneKit.Label("LabelPauseTitle", pp, "Pause");
         Button("ButtonResume", pp, manager, "resume", "Resume");
@@ -123,7 +119,7 @@ static class Scene3Game
         UILabel labelRank = SceneKit.Label("LabelRank", pp, "");
         UILabel labelRank2 = SceneKit.Label("LabelRank2", pp, "");
         UILabel labelUnlockedStars = SceneKit.Label("LabelUnlockedStars", pp, "");
-        UISprite spriteRank = Sprite("SpriteRank", pp, "rank_01");
+        UISprite spriteRank = SceneKit.Sprite("SpriteRank", pp, "rank_01");
         GameObject panelOptions = SceneKit.Make("PanelOptions", pp);
         GameObject btnAudioOn = Button("BtnAudioOn", panelOptions.transform, manager, "switchAudio", "Music on").gameObject;
         GameObject btnAudioOff = Button("BtnAudioOff", panelOptions.transform, manager, "switchAudio", "Music off").gameObject;
@@ -137,7 +133,7 @@ static class Scene3Game
         Button("ButtonPostEmail", newsletter.transform, manager, "postEmailAddress", "Sign up");
 
         // game-over panel: results, stars, rewards, next level
-        GameObject panelGameOver = Panel("PanelGameOver", ui);
+        GameObject panelGameOver = SceneKit.Panel("PanelGameOver", ui);
         Transform go = panelGameOver.transform;
         UILabel labelGameOverTitle = TweenedLabel("LabelGameOverTitle", go, new Vector3(0f, 250f, 0f));
         UILabel labelGameOverTime = TweenedLabel("LabelGameOverTime", go, new Vector3(0f, 150f, 0f));
@@ -150,7 +146,7 @@ static class Scene3Game
         GameObject spriteStar3 = Star("SpriteStar3", go, new Vector3(150f, -20f, 0f), labelStar.transform.localPosition);
         GameObject texPlanet = SceneKit.Make("TextureGameOverPlanet", go, typeof(UITexture));
         Tween<TweenPosition>(texPlanet, tp => { tp.from = new Vector3(800f, 0f, 0f); tp.to = new Vector3(300f, 0f, 0f); tp.duration = 1f; });
-        UISprite spriteRewardedItems = Sprite("SpriteRewardedItems", go, "33");
+        UISprite spriteRewardedItems = SceneKit.Sprite("SpriteRewardedItems", go, "33");
         UILabel labelRewardedPowerupNumber = SceneKit.Label("LabelRewardedPowerupNumber", go, "");
         GameObject buttonNext = Button("ButtonNext", go, manager, "nextLevel", "Next").gameObject;
         Button("ButtonRestartGameOver", go, manager, "restart", "Replay");
@@ -158,16 +154,16 @@ static class Scene3Game
         GameObject buyButtonGameOver = Button("BuyButtonGameOver", go, manager, "buyMoreItems", "Buy more").gameObject;
 
         // viral offer (unused by the code path, still wired)
-        GameObject panelViral = Panel("PanelViral", ui);
+        GameObject panelViral = SceneKit.Panel("PanelViral", ui);
         GameObject buttonOfferHints = Button("ButtonOfferHints", panelViral.transform, manager, "nextLevelYes", "").gameObject;
         UILabel labelOfferHints = SceneKit.Label("LabelOfferHints", buttonOfferHints.transform, "");
         GameObject btnChallengeFriends = Button("BtnChallengeFriends", panelViral.transform, manager, "nextLevelYes", "Challenge friends").gameObject;
         Button("ButtonViralNext", panelViral.transform, manager, "nextLevelYes", "Next");
 
-        GameObject panelShareForMoreHints = Panel("PanelShareForMoreHints", ui);
+        GameObject panelShareForMoreHints = SceneKit.Panel("PanelShareForMoreHints", ui);
         Button("ButtonShareClose", panelShareForMoreHints.transform, manager, "resume", "Close");
 
-        GameObject panelBuyMoreHints = Panel("PanelBuyMoreHints", ui);
+        GameObject panelBuyMoreHints = SceneKit.Panel("PanelBuyMoreHints", ui);
         Transform bm = panelBuyMoreHints.transform;
         SceneKit.Label("LabelBuyMoreTitle", bm, "Get more power-ups");
         Button("ButtonBuySurvivalKit", bm, manager, "buySurvivalKit", "Survival kit");
@@ -175,22 +171,22 @@ static class Scene3Game
         Button("ButtonBuyDeluxeKit", bm, manager, "buyDeluxeKit", "Deluxe kit");
         Button("ButtonBuyMoreBack", bm, manager, "resume", "Back");
 
-        GameObject modalThanks = Panel("ModalWindowThanksYourPowerUpsAreNowLoaded", ui);
+        GameObject modalThanks = SceneKit.Panel("ModalWindowThanksYourPowerUpsAreNowLoaded", ui);
         SceneKit.Label("LabelThanks", modalThanks.transform, "Thank you! Your power-ups are now loaded.");
         Button("ButtonThanksOK", modalThanks.transform, manager, "resume", "OK");
 
-        GameObject modalAreyousure = Panel("ModalWindowAreyousure", ui);
+        GameObject modalAreyousure = SceneKit.Panel("ModalWindowAreyousure", ui);
         Areyousure areyousure = modalAreyousure.AddComponent<Areyousure>();
         areyousure.labelSubtitle = SceneKit.Label("LabelSubtitle", modalAreyousure.transform, "");
         areyousure.buttonYes = Button("ButtonYes", modalAreyousure.transform, null, null, "Yes");
         areyousure.buttonNo = Button("ButtonNo", modalAreyousure.transform, null, null, "No");
 
-        GameObject modalDemoFinished = Panel("ModalDemoFinished", ui);
+        GameObject modalDemoFinished = SceneKit.Panel("ModalDemoFinished", ui);
         SceneKit.Label("LabelDemoFinished", modalDemoFinished.transform, "This is the end of the demo.");
         Button("ButtonDemoFinishedOK", modalDemoFinished.transform, manager, "quitConfirmed", "OK");
 
         // new rank: "SpriteRank 0".."SpriteRank 16", each fading its colour
-        GameObject panelNewRank = Panel("PanelNewRank", ui);
+        GameObject panelNewRank = SceneKit.Panel("PanelNewRank", ui);
         for (int i = 0; i < 17; i++)
         {
             GameObject rank = SceneKit.Make("SpriteRank " + i, panelNewRank.transform, typeof(UISprite));
@@ -208,8 +204,7 @@ static class Scene3Game
         GameObject softStarPrefab = SceneKit.Prefab("SoftStar", typeof(ParticleSystem));
 
         // ---- inspector fields -----------------------------------------------------------
-        SetupGenerator(generate, uiCamera);
-        generate.lettersPanel = panelLetters.GetComponent<UIPanel>();
+        SceneKit.SetGeneratorFields(generate, panelLetters.GetComponent<UIPanel>(), uiCamera, false);
         generate.wallLeft = wallLeft;
         generate.wallRight = wallRight;
         generate.wallTop = wallTop;
@@ -305,49 +300,6 @@ static class Scene3Game
 
     // ---- shared with Scene4System -----------------------------------------------------
 
-    /// <summary>Inspector fields of a PuzzleGenerate (prefabs, tile materials per skin, lists);
-    /// call while its object is still inactive, since its Awake cuts the galaxies' ships.</summary>
-    internal static void SetupGenerator(PuzzleGenerate g, Camera uiCamera)
-    {
-        GameObject framecube = SceneKit.Prefab("FrameCube", typeof(MeshRenderer));
-        SetMaterial(framecube, "FrameCube");
-        GameObject shapecube = SceneKit.Prefab("ShapeCube", typeof(BoxCollider), typeof(MeshRenderer), typeof(TileShadowSim));
-        SetMaterial(shapecube, "ShapeCube");
-        GameObject glow = SceneKit.Prefab("Glow", typeof(MeshRenderer));
-        SetMaterial(glow, "Glow");
-        GameObject hitWhite = SceneKit.Prefab("HitWhite", typeof(MeshRenderer), typeof(ParticleSystem));
-        SetMaterial(hitWhite, "HitWhite");
-        GameObject letter = SceneKit.Prefab("Letter", typeof(UILabel), typeof(UIFollowTarget));
-        letter.layer = UILayer;
-
-        g.framecubePrefab = framecube;
-        g.shapecubePrefab = shapecube;
-        g.glowPrefab = glow;
-        g.hitWhitePrefab = hitWhite;
-        g.letterPrefab = letter;
-        g.materials1 = Materials("Tile1_");
-        g.materials3 = Materials("Tile3_");
-        g.materials4 = Materials("Tile4_");
-        g.materials5 = Materials("Tile5_");
-        g.invisibleMaterial = SceneKit.Mat("InvisibleWindow");
-        g.tileLeftMaterial = SceneKit.Mat("TileLeft");
-        g.tileTopMaterial = SceneKit.Mat("TileTop");
-        g.tileRightMaterial = SceneKit.Mat("TileRight");
-        g.tileBottomMaterial = SceneKit.Mat("TileBottom");
-        // serialized lists are never null in Unity (reset/cleanAll read them before assigning)
-        g.bouncymaterial = (PhysicMaterial)Activator.CreateInstance(typeof(PhysicMaterial), true);
-        g.shapes = new List<GameObject>();
-        g.statics = new List<GameObject>();
-        g.uiCamera = uiCamera;
-    }
-
-    static Material[] Materials(string prefix)
-    {
-        Material[] mats = new Material[ColourCount];
-        for (int i = 0; i < ColourCount; i++) mats[i] = SceneKit.Mat(prefix + i);
-        return mats;
-    }
-
     internal static void SetMaterial(GameObject go, string name)
     {
         Renderer r = go.GetComponent<Renderer>();
@@ -371,18 +323,6 @@ static class Scene3Game
         if (!string.IsNullOrEmpty(caption))
             SceneKit.Label("Label", b.transform, caption);
         return button;
-    }
-
-    internal static GameObject Panel(string name, Transform parent)
-    {
-        return SceneKit.Make(name, parent, typeof(UIPanel));
-    }
-
-    internal static UISprite Sprite(string name, Transform parent, string spriteName)
-    {
-        UISprite s = SceneKit.Make(name, parent, typeof(UISprite)).GetComponent<UISprite>();
-        s.spriteName = spriteName;
-        return s;
     }
 
     /// <summary>Adds a tween (disabled unless enabled is true: the code plays it) and sets it up.</summary>

@@ -73,11 +73,11 @@ static class Scene4System
         uiCamera.orthographicSize = 1f;
 
         // the system panel: rank, stars, power-up counts, back / shop buttons; planet buttons go here
-        GameObject panelSystem = Scene3Game.Panel("PanelSystem", ui);
+        GameObject panelSystem = SceneKit.Panel("PanelSystem", ui);
         Transform ps = panelSystem.transform;
         UILabel labelRank = SceneKit.Label("LabelRank", ps, "");
         UILabel labelRank2 = SceneKit.Label("LabelRank2", ps, "");
-        UISprite spriteRank = Scene3Game.Sprite("SpriteRank", ps, "rank_01");
+        UISprite spriteRank = SceneKit.Sprite("SpriteRank", ps, "rank_01");
         UILabel labelUnlockedStars = SceneKit.Label("LabelUnlockedStars", ps, "");
         Scene3Game.Button("ButtonBackToUniverse", ps, manager, "backToUniverse", "Universe");
         Scene3Game.Button("ButtonShopItems", ps, manager, "shopItems", "Shop");
@@ -92,7 +92,7 @@ static class Scene4System
         SceneKit.Make("LevelList", ps, typeof(CenterOnCurrentLevel));
 
         // the shop
-        GameObject panelShopItems = Scene3Game.Panel("PanelShopItems", ui);
+        GameObject panelShopItems = SceneKit.Panel("PanelShopItems", ui);
         Transform sh = panelShopItems.transform;
         SceneKit.Label("LabelShopTitle", sh, "Shop");
         Scene3Game.Button("ButtonBuySurvivalKit", sh, manager, "buySurvivalKit", "Survival kit");
@@ -101,7 +101,7 @@ static class Scene4System
         Scene3Game.Button("ButtonWordActivator", sh, manager, "IAPWordActivator", "Word galaxies");
         Scene3Game.Button("ButtonBackToSystem", sh, manager, "backToSystem", "Back");
 
-        GameObject modalThanks = Scene3Game.Panel("ModalWindowThanksForPurchase", ui);
+        GameObject modalThanks = SceneKit.Panel("ModalWindowThanksForPurchase", ui);
         SceneKit.Label("LabelThanks", modalThanks.transform, "Thank you for your purchase!");
         Scene3Game.Button("ButtonThanksOK", modalThanks.transform, manager, "quitModalWindowThankYouPurchase", "OK");
 
@@ -115,9 +115,9 @@ static class Scene4System
         // a planet's button: exactly one UILabel (on "Label", pulsing with TweenScale), star sprites, back
         GameObject prefabButtonPlanet = SceneKit.Prefab("ButtonPlanet", typeof(TapSelect), typeof(UIFollowTarget));
         prefabButtonPlanet.layer = Scene3Game.UILayer;
-        Scene3Game.Sprite("Back", prefabButtonPlanet.transform, "Back");
+        SceneKit.Sprite("Back", prefabButtonPlanet.transform, "Back");
         for (int i = 1; i <= 3; i++)
-            Scene3Game.Sprite("Star" + i, prefabButtonPlanet.transform, "icon_star").transform.localPosition = new Vector3(-40f + 40f * (i - 1), -40f, 0f);
+            SceneKit.Sprite("Star" + i, prefabButtonPlanet.transform, "icon_star").transform.localPosition = new Vector3(-40f + 40f * (i - 1), -40f, 0f);
         UILabel planetLabel = SceneKit.Label("Label", prefabButtonPlanet.transform, "");
         Scene3Game.Tween<TweenScale>(planetLabel.gameObject, ts =>
         {
@@ -129,7 +129,7 @@ static class Scene4System
         prefabPlayButton.layer = Scene3Game.UILayer;
 
         // ---- inspector fields -----------------------------------------------------------
-        Scene3Game.SetupGenerator(generate, uiCamera);
+        SceneKit.SetGeneratorFields(generate, null, uiCamera, false);
 
         manager.pathSphere = pathSphere;
         manager.planetsParent = planetsParent;
