@@ -48,7 +48,7 @@ public class WordTests
         for (int pass = 0; pass < 3; pass++)
             foreach (GameObject shape in gen.shapes.Where(s => s.GetComponent<Rigidbody>().constraints != RigidbodyConstraints.FreezeAll).ToList())
                 DragTo(shape, p);
-        Harness.Do("wait 2");
+        Harness.Do("wait 1");   // turned shapes settle; a won level flies its shapes off after about 1.2 s
     }
 
     /// <summary>The rows of placed tiles, bottom to top, each its letter labels from left to right.</summary>

@@ -1,4 +1,5 @@
-// Stand-in for Unity's Random (UnityEngine math): seeded System.Random; int Range excludes its top, float Range includes it.
+// Stand-in for Unity's Random (UnityEngine math): seeded System.Random, the seed mixed first so that nearby seeds
+// (the game reseeds from the clock to retry) give unrelated draws; int Range excludes its top, float Range includes it.
 namespace UnityEngine
 {
     public static class Random
@@ -10,7 +11,13 @@ namespace UnityEngine
         public static int seed
         {
             get => s_Seed;
-            set { s_Seed = value; s_Rng = new System.Random(value); }
+            set
+            {
+                s_Seed = value;
+                uint h = (uint)value;
+                h ^= h >> 16; h *= 0x7feb352d; h ^= h >> 15; h *= 0x846ca68b; h ^= h >> 16;
+                s_Rng = new System.Random((int)(h & 0x7fffffff));
+            }
         }
         public static void InitState(int seed) { Random.seed = seed; }
 
