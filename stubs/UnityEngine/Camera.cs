@@ -15,7 +15,6 @@ namespace UnityEngine
     {
         public static int width => 1024;
         public static int height => 768;
-        public static float dpi => 96f;
         public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
         // The screen keeps its fixed size.
         public static void SetResolution(int width, int height, bool fullscreen) { }
@@ -60,7 +59,6 @@ namespace UnityEngine
         public Vector3 ScreenToViewportPoint(Vector3 position) => new Vector3(position.x / Screen.width, position.y / Screen.height, position.z);
         public Vector3 ViewportToScreenPoint(Vector3 position) => new Vector3(position.x * Screen.width, position.y * Screen.height, position.z);
         public Vector3 WorldToScreenPoint(Vector3 position) => ViewportToScreenPoint(WorldToViewportPoint(position));
-        public Vector3 ScreenToWorldPoint(Vector3 position) => ViewportToWorldPoint(ScreenToViewportPoint(position));
 
         public Ray ViewportPointToRay(Vector3 position)
         {

@@ -16,7 +16,6 @@ namespace UnityEngine
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
         public static float realtimeSinceStartup => (float)(realD = System.Math.Max(frameCount * (double)Engine.FrameTime, realD + 1e-4));
-        public static float unscaledTime => realtimeSinceStartup;
         public static float unscaledDeltaTime => frameCount > 0 ? Engine.FrameTime : 0f;
 
         internal static double CurrentTime => inFixed ? fixedTimeD : timeD;

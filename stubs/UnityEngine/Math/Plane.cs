@@ -17,7 +17,6 @@ namespace UnityEngine
         public float distance { get => m_Distance; set => m_Distance = value; }
 
         public float GetDistanceToPoint(Vector3 point) => Vector3.Dot(m_Normal, point) + m_Distance;
-        public bool GetSide(Vector3 point) => GetDistanceToPoint(point) > 0f;
 
         // As Unity: enter is the distance along the ray; false if parallel (enter 0) or the plane is behind (enter negative).
         public bool Raycast(Ray ray, out float enter)

@@ -134,12 +134,6 @@ namespace UnityEngine
             return Normalize(q);
         }
 
-        public static float Angle(Quaternion a, Quaternion b)
-        {
-            float d = Math.Min(Math.Abs(Dot(a, b)), 1f);
-            return d > 0.999999f ? 0f : (float)Math.Acos(d) * 2f * Mathf.Rad2Deg;
-        }
-
         // Normalised linear interpolation along the shorter arc, t clamped to 0..1.
         public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
         {
