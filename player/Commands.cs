@@ -164,6 +164,7 @@ public static class Commands
             Engine.Frame();
             return "pressed " + path + " (" + method + ")";
         }
+        if (button != null) return "button for " + method + " is not active: " + Path(button.gameObject);
         foreach (GameObject g in Engine.AllGameObjects())
         {
             if (g == null || !g.activeInHierarchy) continue;
@@ -185,7 +186,6 @@ public static class Commands
                 }
             }
         }
-        if (button != null) return "button for " + method + " is not active: " + Path(button.gameObject);
         return "no button or active behaviour with method " + method;
     }
 

@@ -80,6 +80,8 @@ public static class Scene2LevelSelect
         SceneKit.Button("BtnBuilderKit", buyButton.transform, "Builder kit", m, "buyBuilderKit");
         SceneKit.Button("BtnDeluxeKit", buyButton.transform, "Deluxe kit", m, "buyDeluxeKit");
         GameObject skins = SceneKit.Make("Skins", panelShopItems.transform, typeof(UIPanel), typeof(UIScrollView));
+        for (int i = 0; i < 4; i++)   // the skins, one each 300 units of the clip offset
+            SceneKit.Make("Skin" + (i + 1), skins.transform, typeof(UISprite), typeof(BoxCollider), typeof(UIDragScrollView)).transform.localPosition = new Vector3(300 * i, 0, 0);
         skins.AddComponent<SkinScrollviewOnFinished>().skyboxMover = skyMover;
         SceneKit.Button("BtnBack", panelShopItems.transform, "Back", m, "backToUniverse");
 

@@ -81,10 +81,8 @@ static class Scene3Game
         Button("ButtonExplainMagnet", explanation.transform, explain, "showExplanationMagnet", "?");
         Button("ButtonExplainMagmaTorch", explanation.transform, explain, "showExplanationMagmaTorch", "?");
         Button("ButtonExplainSpaceship", explanation.transform, explain, "showExplanationSpaceship", "?");
-        GameObject explanationBox = SceneKit.Make("ExplanationBox", explanation.transform, typeof(UISprite));
-        explain.labelExplanation = SceneKit.Label("LabelExplanation", explanationBox.transform, "");
-        explanationBox.SetActive(false);
         explain.textureExplanation = SceneKit.Make("TextureExplanation", explanation.transform, typeof(UITexture)).GetComponent<UITexture>();
+        explain.labelExplanation = SceneKit.Label("LabelExplanation", explain.textureExplanation.transform, "");
 
         GameObject ingameBuyPowerUps = SceneKit.Make("InGameBuyPowerUps", ig);
         GameObject buyButtonInGame = Button("BuyButtonInGame", ingameBuyPowerUps.transform, manager, "buyMoreItems", "Buy more").gameObject;

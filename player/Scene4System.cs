@@ -82,7 +82,6 @@ static class Scene4System
         Scene3Game.Button("ButtonBackToUniverse", ps, manager, "backToUniverse", "Universe");
         Scene3Game.Button("ButtonShopItems", ps, manager, "shopItems", "Shop");
         Scene3Game.Button("ButtonCenter", ps, manager, "centerMe", "Current planet");
-        GameObject buyButton = Scene3Game.Button("BuyButton", ps, manager, "IAPWordActivator", "Word galaxies").gameObject;
         GameObject panelBuyPowerUps = SceneKit.Make("PanelBuyPowerUps", ps);
         Transform pb = panelBuyPowerUps.transform;
         UILabel labelExplanationsPowerUps = SceneKit.Label("LabelExplanationsPowerUps", pb, "Magnets, plasma torches and spaceships help you finish a planet.");
@@ -95,10 +94,11 @@ static class Scene4System
         GameObject panelShopItems = SceneKit.Panel("PanelShopItems", ui);
         Transform sh = panelShopItems.transform;
         SceneKit.Label("LabelShopTitle", sh, "Shop");
-        Scene3Game.Button("ButtonBuySurvivalKit", sh, manager, "buySurvivalKit", "Survival kit");
-        Scene3Game.Button("ButtonBuyBuilderKit", sh, manager, "buyBuilderKit", "Builder kit");
-        Scene3Game.Button("ButtonBuyDeluxeKit", sh, manager, "buyDeluxeKit", "Deluxe kit");
-        Scene3Game.Button("ButtonWordActivator", sh, manager, "IAPWordActivator", "Word galaxies");
+        GameObject buyButton = SceneKit.Make("BuyButton", sh);   // the buy buttons, hidden together in the demo
+        Scene3Game.Button("ButtonBuySurvivalKit", buyButton.transform, manager, "buySurvivalKit", "Survival kit");
+        Scene3Game.Button("ButtonBuyBuilderKit", buyButton.transform, manager, "buyBuilderKit", "Builder kit");
+        Scene3Game.Button("ButtonBuyDeluxeKit", buyButton.transform, manager, "buyDeluxeKit", "Deluxe kit");
+        Scene3Game.Button("ButtonWordActivator", buyButton.transform, manager, "IAPWordActivator", "Word galaxies");
         Scene3Game.Button("ButtonBackToSystem", sh, manager, "backToSystem", "Back");
 
         GameObject modalThanks = SceneKit.Panel("ModalWindowThanksForPurchase", ui);

@@ -249,9 +249,19 @@ public class PuzzleGameOver : MonoBehaviour
 		puzzGenerator.hideAll();
 
         bool isNewRank = false;
+		int num_star = PuzzleProgression.calculateStars();
+      	// Read before doSuccess, so getStars still returns the stars held before this win, and the
+      	// difference is the number gained this time.
+      	int newStars = num_star - StateManager.Instance.getStars();
+		int heldStars = StateManager.Instance.unlockedStars();
+		// The puzzle of the day never records level success or stars.
 		if (!StateManager.Instance.isPuzzleOfTheDay)
 		{
-			isNewRank = StateManager.Instance.isNewRank();
+			// Recorded before the rank is asked, so the win that reaches a rank shows it, and a win
+			// that clears nothing new never does.
+			bool clearsNew = StateManager.Instance.getTopLevelCleared(StateManager.Instance.currentGalaxy) <= StateManager.Instance.currentLevel;
+			StateManager.Instance.doSuccess(timePlayed, num_star);
+			isNewRank = clearsNew && StateManager.Instance.isNewRank();
 			if (isNewRank)
 			{
                 showNewRankPanel();
@@ -261,7 +271,6 @@ public class PuzzleGameOver : MonoBehaviour
 		}
 		SoundManager.PlaySoundFX(manager.flyingAway, 1.0f);
 
-		int num_star = PuzzleProgression.calculateStars();
 		// timePlayed is in seconds. Example: 135 s gives min 2.25 and sec 15, shown as 02:15.
 		float min = timePlayed*1f/60;
 		float sec = (min-(int)min)*60;
@@ -301,8 +310,13 @@ public class PuzzleGameOver : MonoBehaviour
 			}
 		}
 		float pbTime = StateManager.Instance.getBestTime();
+		// The puzzle of the day shows its time and keeps no best time.
+		if (StateManager.Instance.isPuzzleOfTheDay)
+		{
+			labelGameOverTime.text = "Time: "+((int)min).ToString("00")+":"+((int)sec).ToString("00");
+		}
 		// A best time of zero or less means none is stored yet, so this run becomes the best.
-		if (pbTime > 0)
+		else if (pbTime > 0)
 		{
 			float pbmin = pbTime*1f/60;
 			float pbsec = (pbmin-(int)pbmin)*60;
@@ -329,9 +343,6 @@ public class PuzzleGameOver : MonoBehaviour
         
 		StateManager.Instance.isEndLevel = true;
 		manager.Changed();
-      	// Read before doSuccess, so getStars still returns the stars held before this win, and the
-      	// difference is the number gained this time.
-      	int newStars = num_star - StateManager.Instance.getStars();
        
 		if (StateManager.Instance.isPuzzleOfTheDay)
 		{
@@ -341,16 +352,11 @@ public class PuzzleGameOver : MonoBehaviour
 		else
 		{
 			labelStarTitle.text = "Collected Stars:";
-			labelStar.text = String.Empty+StateManager.Instance.unlockedStars();
+			labelStar.text = String.Empty+heldStars;
 		}
 
 		attributeItems(isNewRank, isLastInGalaxy, StateManager.Instance.isPuzzleOfTheDay);
 
-		// The puzzle of the day never records level success or stars.
-		if (!StateManager.Instance.isPuzzleOfTheDay)
-		{
-			StateManager.Instance.doSuccess(timePlayed, num_star);
-		}
 		// Switches to a 25° perspective view for the final scene with the spaceship.
 		mainCamera.orthographic = false;
 		mainCamera.fieldOfView = 25f;

@@ -446,6 +446,9 @@ public class PuzzleGenerate : MonoBehaviour
                     size_y = size_y + 1;
                 if (size_y >= 10)
                     size_y = size_y - 1;
+                // A word grid of even width seldom gives every row a word, so it steps to the next odd width.
+                if (isWords && size_x % 2 == 0)
+                    size_x = size_x + 1;
 
                 half = size_x / 2f;
 

@@ -611,6 +611,7 @@ public class PuzzleManager : MonoBehaviour
 		StateManager.Instance.resetAll ();
         StateManager.Instance.isDialogAreYouSure = false;
         StateManager.Instance.levelSelectMenu = 1;	
+        StateManager.Instance.isPuzzleOfTheDay = false;
         Application.LoadLevel("4system");
 	}
 	public void quitCanceled(){

@@ -503,7 +503,8 @@ public class PuzzlePowerUps : MonoBehaviour
 			Debug.LogError("doMagmaTorch: rigidbody != null is " + ifRBnull + " & bFreezeAll="+ifRB);
 			
 			SoundManager.PlaySoundFX(manager.rotateFail, 1.0f);
-			
+			SoundManager.ResumeMusic();
+			isHelping = false;
 			yield break;
 		}	
 		
@@ -732,6 +733,8 @@ public class PuzzlePowerUps : MonoBehaviour
 		if(rb != null && rb.constraints == RigidbodyConstraints.FreezeAll)
 		{
 			SoundManager.PlaySoundFX(manager.rotateFail, 1.0f);
+			SoundManager.ResumeMusic();
+			isHelping = false;
 			yield break;
 		}
 

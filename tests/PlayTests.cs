@@ -84,7 +84,9 @@ public class PlayTests
         Assert.False(SoundManager.instance.AudioSourceMusic.isPlaying);
         Harness.Do("call backOptions", "call resume", "wait 1");
         Assert.True(Time.time > t);
-        Harness.Do("call buyMoreItems");
+        Assert.Contains("is not active", Harness.Do("call buyMoreItems"));   // the demo hides its buttons
+        Assert.False(manager.panelBuyMoreHints.activeSelf);
+        manager.buyMoreItems();                                               // as the game-over offer calls it
         Assert.True(manager.panelBuyMoreHints.activeSelf);
         Assert.False(manager.buyButtonPause.activeSelf || manager.buyButtonInGame.activeSelf);   // demo
         Harness.Do("call resume");
@@ -102,15 +104,15 @@ public class PlayTests
         Harness.Do("drag /" + gen.shapes[0].name + " " + F(home.x) + " " + F(home.y - 0.5f));
         Assert.Equal(1f, StateManager.Instance.movesDone);
         PuzzleManager manager = Harness.Manager<PuzzleManager>();
-        Harness.Do("call askForRestart");
+        Harness.Do("call pause", "call askForRestart");
         Assert.True(manager.modalWindowAreyousure.activeSelf);
         Harness.Do("tap ButtonNo");
         Assert.False(manager.modalWindowAreyousure.activeSelf);
         Assert.Equal(1f, StateManager.Instance.movesDone);
-        Harness.Do("call askForRestart", "tap ButtonYes", "wait 2");
+        Harness.Do("call pause", "call askForRestart", "tap ButtonYes", "wait 2");
         Assert.Equal(0f, StateManager.Instance.movesDone);
         Assert.True(manager.panelInGame.activeSelf);
-        Harness.Do("call askForQuitting", "tap ButtonNo", "wait 1.5");
+        Harness.Do("call pause", "call askForQuitting", "tap ButtonNo", "wait 1.5");
         Assert.Equal("3game", Engine.CurrentScene);
         Harness.Do("call askForQuitting", "tap ButtonYes", "wait 1");
         Assert.Equal("4system", Engine.CurrentScene);

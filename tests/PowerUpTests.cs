@@ -61,13 +61,16 @@ public class PowerUpTests
     {
         PuzzleGenerate gen = Play(0, 0);
         PuzzlePowerUps powerUps = Harness.Manager<PuzzlePowerUps>();
-        string screen = Harness.Do("call magnets", "call spaceship", "show");
+        powerUps.magnets();   // their buttons are hidden at 0
+        powerUps.spaceship();
+        string screen = Harness.Do("show");
         Assert.False(powerUps.isHelping);
         Assert.DoesNotContain("effect: fail", screen);
         Assert.Equal(0, StateManager.Instance.availableMagnets + StateManager.Instance.availableSpaceship);
 
         StateManager.Instance.availableMagnets = 10;
         StateManager.Instance.availableSpaceship = 1;
+        Harness.Do("call processIAP");
         int statics = StateManager.Instance.availableStatics;
         Assert.Contains("effect: fail", Harness.Do("call magnets", "call statics", "call spaceship", "show"));
         Harness.Do("wait 1.5");

@@ -18,7 +18,8 @@ public class PurchaseTests
         int magnets = S.availableMagnets, statics = S.availableStatics, ships = S.availableSpaceship;
 
         Unibiller.CompleteNextPurchaseForTest();
-        Harness.Do("call buySurvivalKit");
+        Harness.Manager<PuzzleManager>().buySurvivalKit();   // the demo hides the buy buttons
+        Engine.Frame();
         Assert.Contains("Purchase OK: " + MonetizationManager.productid_survivalkit, Engine.Log);
         Assert.Contains("ModalWindowThanksYourPowerUpsAreNowLoaded", Panels());
         Assert.Equal(0f, Time.timeScale);
@@ -45,13 +46,13 @@ public class PurchaseTests
         Harness.Do("wait 5", "call pickDifficulty", "wait 8", "call backToUniverse", "wait 2", "call shop");
         Assert.Equal("2levelselect", Engine.CurrentScene);
 
-        Harness.Do("call IAPWordActivator");
+        Harness.Manager<PuzzleManagerLevelSelect>().IAPWordActivator();
         Assert.Contains("Purchase failed: " + MonetizationManager.productid_wordsgalaxies, Engine.Log);
         Assert.DoesNotContain("ModalWindowThanksForPurchase", Panels());
         Assert.False(S.hasPurchasedSomething());
 
         Unibiller.CompleteNextPurchaseForTest();
-        Harness.Do("call IAPWordActivator");
+        Harness.Manager<PuzzleManagerLevelSelect>().IAPWordActivator();
         Assert.Contains("ModalWindowThanksForPurchase", Panels());
         Assert.True(S.wordsgalaxies);
 
@@ -73,7 +74,7 @@ public class PurchaseTests
         Harness.Do("wait 5", "call pickDifficulty", "wait 8", "call shopItems");
         Assert.Equal("4system", Engine.CurrentScene);
         Unibiller.CompleteNextPurchaseForTest();
-        Harness.Do("call buyBuilderKit");
+        Harness.Manager<PuzzleManagerSystem>().buyBuilderKit();
         Assert.Contains("ModalWindowThanksForPurchase", Panels());
         Harness.Do("call quitModalWindowThankYouPurchase", "call backToUniverse", "wait 2", "call stop", "wait 3");
         Assert.Equal("1intro", Engine.CurrentScene);

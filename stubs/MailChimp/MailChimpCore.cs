@@ -1,6 +1,7 @@
 // Stand-in for MailChimp for Unity (MailChimpCore): no server can be reached, so a mailing list is kept in memory for the run and answers like the MailChimp XML API.
 using System.Collections;
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 using System.Xml;
 using UnityEngine;
 
@@ -15,7 +16,7 @@ public class MailChimpCore : MonoBehaviour
     public string groupingsName;
     public string groupValue;
 
-    /// <summary>True when the last answer was an error (&lt;code&gt; 214: already on the list).</summary>
+    /// <summary>True when the last answer was an error (&lt;code&gt; 214: already on the list, 502: not an address).</summary>
     public bool isErrored;
 
     readonly HashSet<string> list = new HashSet<string>();
@@ -43,7 +44,9 @@ public class MailChimpCore : MonoBehaviour
     {
         yield return null;
         XmlDocument doc = new XmlDocument();
-        if (!list.Add(email))
+        if (!Regex.IsMatch(email ?? "", @"^[^@\s]+@[^@\s]+$"))
+            Error(doc, 502, "Invalid email address: " + email);
+        else if (!list.Add(email))
             Error(doc, 214, email + " is already subscribed to list " + listId);
         else
         {

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Time (Unity engine): simulated time, advanced only by Engine.Frame (no wall clock);
-// real time also passes while the scripts compute: each read of it takes 0.1 ms.
+// real time follows the frames (each adds its frame time) and also passes while the scripts compute: each read of it takes 0.1 ms.
 namespace UnityEngine
 {
     public static class Time
@@ -15,7 +15,7 @@ namespace UnityEngine
         public static float fixedTime => (float)fixedTimeD;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
-        public static float realtimeSinceStartup => (float)(realD = System.Math.Max(frameCount * (double)Engine.FrameTime, realD + 1e-4));
+        public static float realtimeSinceStartup => (float)(realD += 1e-4);
         public static float unscaledDeltaTime => frameCount > 0 ? Engine.FrameTime : 0f;
 
         internal static double CurrentTime => inFixed ? fixedTimeD : timeD;
@@ -25,6 +25,7 @@ namespace UnityEngine
             frameCount++;
             frameDelta = Engine.FrameTime * timeScale;
             timeD += frameDelta;
+            realD += Engine.FrameTime;
         }
 
         internal static void Reset()

@@ -118,16 +118,15 @@ public class iTween : MonoBehaviour
         t.loop = lt is LoopType l ? l : (lt is string ls && Enum.TryParse(ls, out LoopType lp)) ? lp : LoopType.none;
         object et = a["easetype"];
         t.ease = et is EaseType e ? e : (et is string es && Enum.TryParse(es, out EaseType ep)) ? ep : EaseType.easeOutExpo;
-        t.lastReal = Time.realtimeSinceStartup;
+        if (t.realTime) t.lastReal = Time.realtimeSinceStartup;
         live.Add(t);
     }
 
     void Update()
     {
         if (stopped) return;
-        float now = Time.realtimeSinceStartup;
-        float dt = realTime ? now - lastReal : Time.deltaTime;
-        lastReal = now;
+        float dt = Time.deltaTime;
+        if (realTime) { float now = Time.realtimeSinceStartup; dt = now - lastReal; lastReal = now; }
         if (!begun)
         {
             delayLeft -= dt;
