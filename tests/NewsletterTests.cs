@@ -58,6 +58,8 @@ public class NewsletterTests
         Assert.Contains(Registered, status.text);
         Harness.Do("wait 0.2");
         Assert.Equal("", status.text);
+        Harness.Do("call pause", "type LabelEmail", "call postEmailAddress");   // the list refuses an empty address
+        Assert.Contains("There was a problem with your submission", status.text);
         Harness.NoExceptions();
     }
 }

@@ -137,7 +137,7 @@ public class PlayTests
     }
 
     [Fact]
-    public void PuzzleOfTheDayGivesTheDailyRewardAfterAPlanetWonTheSameDay()
+    public void PuzzleOfTheDayPaysAfterAPlanetWonTheSameDayKeepsNoBestTimeAndEndsWhenQuit()
     {
         Harness.Boot("3game");
         Harness.Do("wait 5");
@@ -146,13 +146,41 @@ public class PlayTests
         Assert.Equal("3game", Engine.CurrentScene);
         PuzzleManager manager = Harness.Manager<PuzzleManager>();
         Assert.Equal("Puzzle of the day", manager.labelLevel.text);
+        float[] bestTimes = (float[])StateManager.Instance.besttimes.Clone();
         PlaceAll(Harness.Manager<PuzzleGenerate>());
         Harness.Do("wait 10");
         Assert.Equal("Puzzle of the day. DONE!", manager.labelGameOverTitle.text);
         Assert.Equal("Daily reward: ", manager.labelExtraReward.text);
+        Assert.StartsWith("Time: ", manager.labelGameOverTime.text);
+        Assert.Equal(bestTimes, StateManager.Instance.besttimes);
         Harness.Do("call nextLevel", "wait 3");
         Assert.Equal("2levelselect", Engine.CurrentScene);
         Assert.False(StateManager.Instance.isPuzzleOfTheDay);
+
+        Harness.Do("call puzzleOfTheDay", "wait 5", "call pause", "call askForQuitting", "tap ButtonYes", "wait 3", "tap Planets/0", "wait 5");
+        Assert.Equal("PLANET 1 - " + StateManager.Instance.planetNames[0], Harness.Manager<PuzzleManager>().labelLevel.text);
+        Harness.NoExceptions();
+    }
+
+    [Fact]
+    public void NewRankComesOnTheWinThatReachesItOnly()
+    {
+        Harness.Boot();
+        Harness.Do("wait 3");
+        StateManager.Instance.topLevelCleared[0] = StateManager.Instance.topLevelCleared[1] = 6;   // the 13th clear reaches rank 2
+        Harness.Do("call pickDifficulty", "wait 3", "call loadGalaxy1", "wait 3", "tap Planets/6", "wait 5");
+        PuzzleManager manager = Harness.Manager<PuzzleManager>();
+        PlaceAll(Harness.Manager<PuzzleGenerate>());
+        Harness.Do("wait 10");
+        Assert.True(manager.panelNewRank.activeSelf);
+        Harness.Do("wait 14");
+        Assert.StartsWith("New rank reward", manager.labelExtraReward.text);
+        Assert.Equal(2, StateManager.Instance.GetRank());
+        Harness.Do("call restart", "wait 5");   // replayed: nothing new cleared
+        PlaceAll(Harness.Manager<PuzzleGenerate>());
+        Harness.Do("wait 24");
+        Assert.StartsWith("Next planet is", manager.labelGameOverTitle.text);
+        Assert.DoesNotContain("New rank", manager.labelExtraReward.text);
         Harness.NoExceptions();
     }
 

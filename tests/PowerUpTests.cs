@@ -18,13 +18,19 @@ public class PowerUpTests
         gen.shapes.Count(s => s.GetComponent<Rigidbody>().constraints == RigidbodyConstraints.FreezeAll);
 
     [Fact]
-    public void MagnetPutsAWholeShapeInPlace()
+    public void MagnetPutsAWholeShapeInItsPlaceOnAFirstVisitsPlanet()
     {
-        PuzzleGenerate gen = Play(2, 0);
+        Harness.Boot();
+        Harness.Do("wait 3");
+        StateManager.Instance.availableMagnets = 2;
+        Harness.Do("call pickDifficulty", "wait 3", "tap Planets/0", "wait 5");
+        PuzzleGenerate gen = Harness.Manager<PuzzleGenerate>();
         int placed = Placed(gen);
         Assert.Contains("effect: magnetUsed", Harness.Do("call magnets", "show"));
         Assert.Contains("label LabelMagnets: 1", Harness.Do("wait 1.5", "show"));
         Assert.Equal(placed + 1, Placed(gen));
+        Assert.All(gen.shapes.Where(s => s.GetComponent<Rigidbody>().constraints == RigidbodyConstraints.FreezeAll),
+                   s => Assert.True(((Vector2)(s.transform.position - gen.getPositionInFrame())).magnitude < 0.01f));   // in the frame's plane
         Assert.Equal(1, PlayerPrefs.GetInt("availableHints"));
         Harness.NoExceptions();
     }

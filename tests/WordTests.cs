@@ -114,4 +114,16 @@ public class WordTests
         Assert.StartsWith("Next planet is", Harness.Manager<PuzzleManager>().labelGameOverTitle.text);
         Harness.NoExceptions();
     }
+
+    [Fact]
+    public void WordGridOfEvenWidthIsRetriedAtAnOddWidth()
+    {
+        Harness.Boot("2levelselect");
+        Harness.Do("wait 3", "call shop", "wait 1");
+        PuzzleGenerate gen = Harness.Manager<PuzzleGenerateDemoWords>();
+        gen.makePuzzle(6, 7, true, true, false);   // a width of 6 almost never gives every row a word
+        Assert.NotNull(gen.puzzleParams);
+        Assert.Equal(7, gen.size_x);
+        Harness.NoExceptions();
+    }
 }
