@@ -109,7 +109,7 @@ public class PlayTests
         Harness.Do("tap ButtonNo");
         Assert.False(manager.modalWindowAreyousure.activeSelf);
         Assert.Equal(1f, StateManager.Instance.movesDone);
-        Harness.Do("call pause", "call askForRestart", "tap ButtonYes", "wait 2");
+        Harness.Do("call askForRestart", "tap ButtonYes", "wait 2");   // the pause panel stays after No
         Assert.Equal(0f, StateManager.Instance.movesDone);
         Assert.True(manager.panelInGame.activeSelf);
         Harness.Do("call pause", "call askForQuitting", "tap ButtonNo", "wait 1.5");
