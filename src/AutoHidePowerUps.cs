@@ -9,10 +9,10 @@ public class AutoHidePowerUps : MonoBehaviour {
 	bool isHidden = false;
 	
 	void Start() {
-		tweenPosArr = new TweenPosition[3];
+		tweenPosArr = new TweenPosition[gameObject.transform.childCount];
 		int pos = 0;
-		// Slot follows child order, so at most three children; a child without a TweenPosition
-		// leaves a null slot.
+		// Slot follows child order; a child without a TweenPosition leaves a null slot, which
+		// showMe and hideMe skip.
 		foreach(Transform child in gameObject.transform) {
 			TweenPosition tPos = child.GetComponent<TweenPosition>();
 			if(tPos != null) {
@@ -36,8 +36,10 @@ public class AutoHidePowerUps : MonoBehaviour {
 			if(tweenPosArr != null) {
 				foreach(TweenPosition tPos in tweenPosArr) {
 					// Rewind first so every show replays the full reverse slide.
-					tPos.ResetToBeginning();
-					tPos.PlayReverse();
+					if(tPos != null) {
+						tPos.ResetToBeginning();
+						tPos.PlayReverse();
+					}
 				}
 			}
 			
@@ -49,7 +51,8 @@ public class AutoHidePowerUps : MonoBehaviour {
 		if(tweenPosArr != null) {
 			isHidden = true;
 			foreach(TweenPosition tPos in tweenPosArr) {
-				tPos.PlayForward();
+				if(tPos != null)
+					tPos.PlayForward();
 			}
 			SoundManager.PlaySoundFX(hideClip, 1f);
 		}

@@ -24,6 +24,7 @@ public class ManagerEffects : MonoBehaviour
 
     public void showTimeOut(UILabel labelGameOverTime, UILabel labelGameOverMove, UILabel labelGameOverTitle, GameObject spriteStar1, GameObject spriteStar2, GameObject spriteStar3, string star_Texture, string empty_Texture)
     {
+        isExited = false;
         puzzleManager.Activate(spriteStar1, false);
         puzzleManager.Activate(spriteStar2, false);
         puzzleManager.Activate(spriteStar3, false);

@@ -507,9 +507,7 @@ public class PuzzleManager : MonoBehaviour
 			}
             if (timeLeft > 0)
             {
-				// The time-limit text is appended with += rather than assigned, so repeated
-				// Changed calls during a timed level add it again.
-				labelLevel2.text += PuzzleTutorial.timeLimitedYouHave.Replace ( "XXX" , ""+ timeLeft);
+				labelLevel2.text = PuzzleTutorial.timeLimitedYouHave.Replace ( "XXX" , ""+ timeLeft);
 			} else {
 				labelLevel2.text  = string.Empty;
 			}

@@ -111,7 +111,8 @@ public class PuzzleShapeMove : MonoBehaviour {
 
 	void OnTwist(TwistGesture gesture)
 	{
-		if (!StateManager.Instance.isPlaying){
+		// A twist held when play stops still ends when the fingers lift.
+		if (!StateManager.Instance.isPlaying && !(isDraggingOrTwisting && gesture.Phase == ContinuousGesturePhase.Ended)){
 			return;
 		}
 		
@@ -198,7 +199,8 @@ public class PuzzleShapeMove : MonoBehaviour {
 			return;
 		}
 		
-		if (!StateManager.Instance.isPlaying){
+		// A drag held when play stops still ends when the finger lifts.
+		if (!StateManager.Instance.isPlaying && !(Dragging && gesture.Phase == ContinuousGesturePhase.Ended)){
 			return;
 		}
 		
@@ -446,8 +448,8 @@ public class PuzzleShapeMove : MonoBehaviour {
 			
 			
 			bool vvisible = false;
-			// Also resets each child collider to solid. The shape counts as off screen as soon as
-			// any rendered child is not visible.
+			// Also resets each child collider to solid unless the shape is held. The shape counts as
+			// off screen as soon as any rendered child is not visible.
 			foreach (Transform child in transform) 
 			{
 				Renderer rend = child.GetComponent<Renderer>();
@@ -456,7 +458,7 @@ public class PuzzleShapeMove : MonoBehaviour {
 					continue;
 				}
 				Collider coll = child.GetComponent<Collider>();
-				if (coll != null)
+				if (coll != null && !isDraggingOrTwisting)
 				{
 					coll.isTrigger = false;
 				}

@@ -76,8 +76,9 @@ public class PuzzleTutorial : MonoBehaviour {
 		tweenInstructions.enabled = true;
 		tweenInstructions.PlayForward();
 		
-		// Each call starts its own timer; an earlier timer can hide a dialog that was shown later.
-		StartCoroutine(AutoHide());
+		// Each call restarts the timer, so an earlier timer never hides a dialog shown later.
+		StopCoroutine("AutoHide");
+		StartCoroutine("AutoHide");
 	}
 	
 	public void instructionsSkip ()

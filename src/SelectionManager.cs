@@ -49,7 +49,7 @@ public class SelectionManager : MonoBehaviour {
 	}
 
 	private static void destroySelectionLights( GameObject shape ) {
-		if( shape == null )
+		if( shape == null || lightGameObject == null )
 			return;
 		// Unparenting first keeps the light alive if the old shape is later destroyed.
 		lightGameObject.transform.parent = null;

@@ -71,7 +71,7 @@ public class TileShadowSim : MonoBehaviour
         {
             // Needs exactly five materials. Index 0 is never tinted. Until they are found, this
             // check repeats every frame.
-            if (GetComponent<Renderer>().materials.Length == 5)
+            if (GetComponent<Renderer>().materials.Length == 5 && shape != null)
             {
                 left = GetComponent<Renderer>().materials[1];
                 top = GetComponent<Renderer>().materials[2];

@@ -209,4 +209,35 @@ public class PlayTests
         Assert.True(Harness.Manager<PuzzleManager>().panelBuyMoreHints.activeSelf);
         Harness.NoExceptions();
     }
+
+    [Fact]
+    public void TimeOutAfterAPlanetWonAndLeftShowsItsEmptyStars()
+    {
+        Harness.Boot("3game");
+        Harness.Do("wait 5");
+        PlaceAll(Harness.Manager<PuzzleGenerate>());
+        Harness.Do("wait 20", "call nextLevel", "wait 3", "tap Planets/1", "wait 5");
+        PuzzleManager manager = Harness.Manager<PuzzleManager>();
+        StateManager.Instance.movesDone = 100;   // energy spent
+        Harness.Do("wait 2");
+        Assert.EndsWith("Out of energy!", manager.labelGameOverTitle.text);
+        Assert.All(new[] { manager.spriteStar1, manager.spriteStar2, manager.spriteStar3 }, s => Assert.True(s.activeSelf));
+        Assert.Equal("empty_star", manager.spriteStar3.GetComponent<UISprite>().spriteName);
+        Harness.NoExceptions();
+    }
+
+    [Fact]
+    public void AHeldShapeStaysATriggerAndIsSolidAgainWhenLetGo()
+    {
+        Harness.Boot("3game");
+        Harness.Do("wait 5");
+        GameObject shape = Harness.Manager<PuzzleGenerate>().shapes.First(s => s.GetComponentsInChildren<Renderer>().All(r => r.isVisible));
+        shape.SendMessage("OnTwist", new TwistGesture { Phase = ContinuousGesturePhase.Started });
+        Harness.Do("wait 0.2");
+        Assert.All(shape.transform.Cast<Transform>().Where(t => t.tag == "tile"), t => Assert.True(t.GetComponent<Collider>().isTrigger));
+        shape.SendMessage("OnTwist", new TwistGesture { Phase = ContinuousGesturePhase.Ended });
+        Harness.Do("wait 0.2");
+        Assert.All(shape.transform.Cast<Transform>().Where(t => t.tag == "tile"), t => Assert.False(t.GetComponent<Collider>().isTrigger));
+        Harness.NoExceptions();
+    }
 }

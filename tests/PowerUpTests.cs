@@ -112,6 +112,36 @@ public class PowerUpTests
         Assert.True(magnet.localPosition.y < shown);
         Harness.Do("call showMe", "wait 0.5");
         Assert.Equal(shown, magnet.localPosition.y);
+
+        // a bar of four buttons, the second without a slide: the other three slide
+        GameObject bar = new GameObject("Bar");
+        foreach (bool slides in new[] { true, false, true, true })
+            (slides ? Object.Instantiate(magnet.gameObject) : new GameObject("Gap")).transform.parent = bar.transform;
+        AutoHidePowerUps barHide = bar.AddComponent<AutoHidePowerUps>();
+        Harness.Do("wait 0.1");
+        barHide.hideMe();
+        Harness.Do("wait 0.5");
+        Assert.True(bar.transform.GetChild(3).localPosition.y < shown);
+        barHide.showMe();
+        Harness.Do("wait 0.5");
+        Assert.Equal(shown, bar.transform.GetChild(3).localPosition.y);
+        Harness.NoExceptions();
+    }
+
+    [Fact]
+    public void MagnetOrTorchWithEveryShapeLockedOnlyFailsAndLeavesMusicAndPowerUpsOn()
+    {
+        PuzzleGenerate gen = Play(1, 0);
+        foreach (GameObject shape in gen.shapes)
+            shape.GetComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezeAll;
+        int statics = StateManager.Instance.availableStatics;
+        string screen = Harness.Do("call magnets", "call statics", "show");
+        Assert.Contains("effect: rotateFail", screen);
+        Assert.DoesNotContain("effect: fail", screen);
+        Assert.False(Harness.Manager<PuzzlePowerUps>().isHelping);
+        Assert.True(SoundManager.instance.AudioSourceMusic.isPlaying);
+        Assert.Equal(1, StateManager.Instance.availableMagnets);
+        Assert.Equal(statics, StateManager.Instance.availableStatics);
         Harness.NoExceptions();
     }
 }
