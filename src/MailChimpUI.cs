@@ -200,8 +200,8 @@ public class MailChimpUI : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Hides the form and shows message for three seconds. Then it shows the form again, clears the
-	/// message and runs cb if given.
+	/// Hides the form and shows message for three seconds. Then, unless a newer alert replaced it,
+	/// it shows the form again, clears the message and runs cb if given.
 	/// </summary>
 	IEnumerator Alert(string message, Callback cb)
 	{
@@ -211,6 +211,10 @@ public class MailChimpUI : MonoBehaviour
 		isDrawn = false;
 		
 		yield return new WaitForSeconds(3);
+		
+		// A newer alert (the answer after "Sit Tight") keeps the screen for its own three seconds.
+		if (alertMessage != message)
+			yield break;
 		
 		isShowingAlert = false;
 		isDrawn = true;

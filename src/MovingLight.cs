@@ -15,8 +15,8 @@ public class MovingLight : MonoBehaviour {
 		// Circles at radius 10 in the plane z = -10. speed is in radians per second.
 		transform.position = new Vector3(Mathf.Cos(angle)*10, Mathf.Sin(angle)*10, -10);
 		angle += ((Time.deltaTime * speed));
-		if(angle > 360)
-			angle -= 360;
+		if(angle > 2 * Mathf.PI)
+			angle -= 2 * Mathf.PI;
 		
 	}
 }

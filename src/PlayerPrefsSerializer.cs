@@ -10,8 +10,11 @@ public class PlayerPrefsSerializer
 	public static BinaryFormatter bf = new BinaryFormatter ();
 	public static bool handleNonSerializable{
 		set{
-			bf.SurrogateSelector = new SurrogateSelector(); 
-			bf.SurrogateSelector.ChainSelector(new NonSerialiazableTypeSurrogateSelector());
+			bf.SurrogateSelector = null;
+			if (value) {
+				bf.SurrogateSelector = new SurrogateSelector(); 
+				bf.SurrogateSelector.ChainSelector(new NonSerialiazableTypeSurrogateSelector());
+			}
 		}
 	}
 	public static void Save (string prefKey, object serializableObject)
@@ -28,6 +31,7 @@ public class PlayerPrefsSerializer
 		if (PlayerPrefs.HasKey (prefKey)) {
 			string st = PlayerPrefs.GetString (prefKey);
 			MemoryStream memoryStream = new MemoryStream (System.Convert.FromBase64String (st));
+			bf.Binder = new SavedTypesBinder (typeof(T));
 			T val = (T)bf.Deserialize (memoryStream);
 			return val;	
 		} else {
@@ -46,9 +50,27 @@ public class PlayerPrefsSerializer
 	public static T Decode<T> (string serialized)
 	{
 		MemoryStream memoryStream = new MemoryStream (System.Convert.FromBase64String (serialized));
+		bf.Binder = new SavedTypesBinder (typeof(T));
 		T val = (T)bf.Deserialize (memoryStream);		
 		return val;
 	}
 
+	// Reads back only the type asked for and the game's and the engine's own types (those the
+	// project saves, through the surrogate selector too); a stored string naming any other is refused.
+	class SavedTypesBinder : SerializationBinder
+	{
+		System.Type loaded;
+		public SavedTypesBinder (System.Type loaded) { this.loaded = loaded; }
 
+		public override System.Type BindToType (string assemblyName, string typeName)
+		{
+			string name = new System.Reflection.AssemblyName (assemblyName).Name;
+			if (name == loaded.Assembly.GetName ().Name && typeName == loaded.FullName)
+				return loaded;
+			foreach (System.Reflection.Assembly own in new System.Reflection.Assembly[] { typeof(PlayerPrefsSerializer).Assembly, typeof(Vector3).Assembly })
+				if (name == own.GetName ().Name && own.GetType (typeName) != null)
+					return own.GetType (typeName);
+			throw new SerializationException ("Saved data holds a type that is not read back: " + typeName);
+		}
+	}
 }

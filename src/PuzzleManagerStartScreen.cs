@@ -178,6 +178,9 @@ float timeLeft;
 	
     public void Changed() {
 
+		// A demo start still waiting out its delay is dropped; only the idle menu below starts one.
+		StopCoroutine("makePuzzleDemo");
+
 		// Resets the menu to the universe and saves before the exit coroutine starts, because the
 		// next scene reads levelSelectMenu.
 		if(StateManager.Instance.isGoingToLevelSelect) {
@@ -211,10 +214,9 @@ float timeLeft;
 			initAudio();
 			Camera.main.transform.position = camerapos_demo;
 
-			// Guards against stacking demo coroutines when Changed() runs again during the 3.5
-			// second delay.
+			// A demo already playing is not restarted.
 			if(!puzzGenerator.isPlayingDemo) {
-				StartCoroutine(makePuzzleDemo());		
+				StartCoroutine("makePuzzleDemo");		
 			}
 			
         	
@@ -225,14 +227,15 @@ float timeLeft;
 			planetYellow.gameObject.SetActive(true);
 			// Each vector packs scale (x) and screen x/y position (y, z); the planet callbacks
 			// below unpack it this way. The tweens run for 120 and 160 seconds.
-			Hashtable hash = iTween.Hash("from", new Vector3(1, 7.5f, 8.5f),
+			iTween.StopByName("planets");
+			Hashtable hash = iTween.Hash("name", "planets", "from", new Vector3(1, 7.5f, 8.5f),
 				"to", new Vector3(10, 5, 6),
 				"time",  120f,
 				"easetype", iTween.EaseType.easeOutCubic,
 				"onupdate", "changePlanetGreen");
 			iTween.ValueTo(gameObject, hash);
 
-			hash = iTween.Hash("from", new Vector3(14f, -5.8f, -1.5f),
+			hash = iTween.Hash("name", "planets", "from", new Vector3(14f, -5.8f, -1.5f),
 				"to", new Vector3(1, -8.5f, -3.5f),
 				"time",  160f,
 				"easetype", iTween.EaseType.easeOutCubic,

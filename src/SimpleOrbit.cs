@@ -50,20 +50,20 @@ public class SimpleOrbit : MonoBehaviour
 			rotationY = spaceship.transform.localEulerAngles.y;
 			rotationZ = spaceship.transform.localEulerAngles.z;
 
-			// Euler angles come back in 0–360; values above 180 ease toward 359, not 0, so 350
+			// Euler angles come back in 0–360; values above 180 ease toward 360, not 0, so 350
 			// does not sweep back through 180.
 			if (rotationX > 180f) {
-				restaurationRotationX = Mathf.Lerp (rotationX, 359, Time.deltaTime * smoothSpeed);
+				restaurationRotationX = Mathf.Lerp (rotationX, 360, Time.deltaTime * smoothSpeed);
 			} else {
 				restaurationRotationX = Mathf.Lerp (rotationX, 0, Time.deltaTime * smoothSpeed);
 			}
 			if (rotationY > 180f) {
-				restaurationRotationY = Mathf.Lerp (spaceship.transform.localEulerAngles.y, 359, Time.deltaTime * smoothSpeed);
+				restaurationRotationY = Mathf.Lerp (spaceship.transform.localEulerAngles.y, 360, Time.deltaTime * smoothSpeed);
 			} else {
 				restaurationRotationY = Mathf.Lerp (rotationY, 0, Time.deltaTime * smoothSpeed);
 			}
 			if (rotationZ > 180f) {
-				restaurationRotationZ = Mathf.Lerp (spaceship.transform.localEulerAngles.z, 359, Time.deltaTime * smoothSpeed);
+				restaurationRotationZ = Mathf.Lerp (spaceship.transform.localEulerAngles.z, 360, Time.deltaTime * smoothSpeed);
 			} else {
 				restaurationRotationZ = Mathf.Lerp (rotationZ, 0, Time.deltaTime * smoothSpeed);
 			}
@@ -89,9 +89,9 @@ public class SimpleOrbit : MonoBehaviour
 		if (idealPos != idealPosition)
 		changeRotation ();
 		spaceship.transform.parent = null;
-		// pos + (pos - target): the ship faces along the vector from the target to itself. At the
+		// pos - target: the ship faces along the vector from the target to itself. At the
 		// origin with the target at (10,0,0), it looks down (-10,0,0).
-		newRot = Quaternion.LookRotation (-idealPosition + 2 * spaceship.transform.position);
+		newRot = Quaternion.LookRotation (spaceship.transform.position - idealPosition);
 		idealPos = idealPosition;
 
 

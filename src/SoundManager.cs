@@ -112,6 +112,7 @@ public class SoundManager : MonoBehaviour {
 
 	public static void StopSoundFXAsLoop()
 	{
+		init ();
 		if (instance.AudioSourceMagnet.isPlaying)
 			instance.AudioSourceMagnet.Stop ();
 	}

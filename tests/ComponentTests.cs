@@ -66,10 +66,12 @@ public class ComponentTests
         Assert.True(planet.angularVelocity.y > 0f && planet.angularVelocity.x < 0f);   // dragged left and down
 
         Transform orbit = Engine.Find("Orbit").transform, ship = Engine.Find("OrbitShip").transform;
-        Vector3 target = orbit.position + new Vector3(0, 0, 40);
+        Vector3 target = orbit.position + new Vector3(0, 0, 40), away = ship.position - target;
         orbit.GetComponent<SimpleOrbit>().flyTo(target);
         Assert.Null(ship.parent);
-        Harness.Do("wait 10");
+        Harness.Do("wait 2");
+        Assert.True(Vector3.Dot(ship.forward, away.normalized) > 0.9f);              // it turns to face away from the target
+        Harness.Do("wait 8");
         Assert.True(Vector3.Distance(orbit.position, target) <= 3f);
         Assert.Same(orbit, ship.parent);
         Assert.True(Vector3.Distance(ship.localPosition, new Vector3(10, 0, 0)) < 0.5f);

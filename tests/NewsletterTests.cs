@@ -26,8 +26,11 @@ public class NewsletterTests
         // back on the start screen (a new form) the same address is already on the list
         Harness.Do("call pickDifficulty", "wait 10", "call backToUniverse", "wait 5", "call stop", "wait 5");
         Harness.Do("type First Name Ann", "type Last Name Lee", "type Email ann@example.org", "click Sign Up!");
-        Assert.Contains(Registered, Harness.Do("wait 0.5", "show"));
-        Assert.Contains("Sign Up!", Harness.Do("wait 3", "show"));
+        int shown = 0;
+        for (int i = 0; i < 210; i++, Engine.Frame())                    // 3.5 s
+            if (Harness.Do("show").Contains(Registered)) shown++;
+        Assert.True(shown >= 180, "shown " + shown);                    // the answer keeps its three seconds (180 frames)
+        Assert.Contains("Sign Up!", Harness.Do("show"));
         Harness.NoExceptions();
     }
 

@@ -70,5 +70,8 @@ public class SaveTests
         WithVector v2 = PlayerPrefsSerializer.Decode<WithVector>(PlayerPrefsSerializer.Encode(v));
         Assert.Equal(v.pos, v2.pos);
         Assert.Equal("ship", v2.tag);
+
+        PlayerPrefs.SetString("saved", PlayerPrefsSerializer.Encode(new Version(1, 2)));   // a stored string of a type the game does not save
+        Assert.Throws<SerializationException>(() => PlayerPrefsSerializer.Load<object>("saved"));
     }
 }
