@@ -2285,8 +2285,8 @@ public class PuzzleGenerate : MonoBehaviour
 
             if (!isForCounting)
             {
-                // With useOneColorPerShape, material stays null here.
-                if (!puzzleParams.useOneColorPerShape)
+                // With useOneColorPerShape, the first cell's material is kept for the whole shape.
+                if (!puzzleParams.useOneColorPerShape || material == null)
                 {
 
                     material = pickMaterial(i, j, isDemo);

@@ -185,8 +185,6 @@ public class PuzzleGenerateDemoWords : PuzzleGenerate {
 			s.transform.rotation = Quaternion.identity;
 			
 			foreach( Transform trans in s.transform ) {
-				// This loop and the one at the end of the shape loop both run, so each child ends
-				// at 0.81 of its scale and fixTextureUV runs twice.
 				trans.localScale = 0.9f * trans.localScale;
 				fixTextureUV(trans.GetComponent<Renderer>().material);
 			}
@@ -214,12 +212,6 @@ public class PuzzleGenerateDemoWords : PuzzleGenerate {
 					"easetype", iTween.EaseType.linear
 				)
 			);
-			
-			foreach( Transform trans in s.transform )
-			{
-				trans.localScale = 0.9f * trans.localScale;
-				fixTextureUV(trans.GetComponent<Renderer>().material);
-			}
 		}
 		
 		StartCoroutine(this.AddToTilesProgressively(true));	

@@ -310,7 +310,7 @@ public class PuzzleGenerateParameters
 					
 					float psy = 180 + theta;
 					psy /= 360;
-					psy *= Mathf.Deg2Rad; 
+					psy *= 2*Mathf.PI; 
 			
 					// n is an int, so n/2 truncates while n/2f does not; the exponent and the
 					// angle factor use different halves for odd n.
@@ -343,13 +343,13 @@ public class PuzzleGenerateParameters
 		float range = 1;
 		
 		// Divides by the value span only when it exceeds 0.01, to avoid near zero division; values
-		// are not shifted by min first.
+		// are shifted by min first, so indices run from 0 to count-1.
 		if(max-min>0.01f)
 			range = max-min;
 
 		for( int i=0; i<size_x; i++ ) {
 			for( int j=0; j<size_y; j++ ) {
-				colors[ i, j ] = (int)(mask[ i, j ] * (listMaterialCount-1)/range);
+				colors[ i, j ] = (int)((mask[ i, j ]-min) * (listMaterialCount-1)/range);
 			}
 		}
 	}
@@ -436,8 +436,8 @@ public class PuzzleGenerateParameters
 		int maxY = size_y/2;
 		
 		if(isWords) {
-			// For words the cap is based on size_x even though it bounds rows along y.
-			maxY = (int)(1+((float)size_x-1.5f)/2.0f);
+			// For words the cap is about half the height, as maxX is about half the width.
+			maxY = (int)(1+((float)size_y-1.5f)/2.0f);
 			if(maxY<0)
 				maxY = 0;
 		}

@@ -611,19 +611,19 @@ public class StateManager
 
 
     /// <summary>
-    /// Seed index. Spatial level 5 of galaxy 2 gives 5 * 3 = 15, and word mode adds 540 for 555.
-    /// The largest value is 59 * 9 + 540 = 1071, inside seeds.
+    /// Seed index. Spatial level 5 of galaxy 2 gives 5 + 60 * 2 = 125, and word mode adds 540 for 665.
+    /// The largest value is 59 + 60 * 8 + 540 = 1079, inside seeds.
     /// </summary>
     public static int GetCurrentLevelIndex()
     {
         int res;
         if (Instance.mode == PuzzleMode.word)
         {
-            res = Instance.currentLevel * (Instance.currentGalaxy + 1) + maxNbLevels * maxNbGalaxys;
+            res = Instance.currentLevel + maxNbLevels * Instance.currentGalaxy + maxNbLevels * maxNbGalaxys;
         }
         else
         {
-            res = Instance.currentLevel * (Instance.currentGalaxy + 1);
+            res = Instance.currentLevel + maxNbLevels * Instance.currentGalaxy;
         }
 
         return res;

@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -53,5 +56,48 @@ public class RulesTests
         Assert.Equal(5, s.calculateRank(42 + left - 1, 340));
         Assert.Equal(6, s.calculateRank(42 + left, 340));
         Assert.Equal(-1, s.calculateHowMuchLeftToNextRank(339, 340, 17));
+    }
+
+    [Fact]
+    public void EachLevelOfEachModeHasItsOwnSeed()
+    {
+        Harness.Boot();
+        StateManager s = StateManager.Instance;
+        var seeds = new HashSet<int>();
+        foreach (StateManager.PuzzleMode mode in new[] { StateManager.PuzzleMode.spatial, StateManager.PuzzleMode.word })
+            for (s.currentGalaxy = 0; s.currentGalaxy < StateManager.maxNbGalaxys; s.currentGalaxy++)
+                for (s.currentLevel = 0; s.currentLevel < StateManager.maxNbLevels; s.currentLevel++)
+                {
+                    s.mode = mode;
+                    Assert.True(seeds.Add(s.GetSeed()));
+                }
+    }
+
+    [Fact]
+    public void RotationalColoursStayWithinTheMaterials()
+    {
+        Harness.Boot();   // no level cleared: colours are rotational outside the demo
+        for (int n = 0; n < 10; n++)
+            Assert.All(PuzzleGenerateParameters.create(7, 5, 8, false, false).colors.Cast<int>(), c => Assert.InRange(c, 0, 7));
+    }
+
+    [Fact]
+    public void OneColourPerShapeGivesEveryTileOfAShapeItsMaterial()
+    {
+        Harness.Boot("3game");
+        Harness.Do("wait 5");
+        PuzzleGenerate gen = Harness.Manager<PuzzleGenerate>();
+        gen.makePuzzle(7, 6, true, false, false);
+        gen.puzzleParams.useOneColorPerShape = true;
+        BindingFlags hidden = BindingFlags.NonPublic | BindingFlags.Instance;
+        MethodInfo searchOrigin = typeof(PuzzleGenerate).GetMethod("searchOrigin", hidden);
+        MethodInfo createShape = typeof(PuzzleGenerate).GetMethod("createShape", hidden);
+        for (int n = 1; searchOrigin.Invoke(gen, null) is int[] origin; n++)
+        {
+            GameObject shape = (GameObject)createShape.Invoke(gen, new object[] { n, origin, null, true, false });
+            Material[] mats = shape.GetComponentsInChildren<Renderer>().Select(r => r.sharedMaterial).ToArray();
+            Assert.NotNull(mats[0]);
+            Assert.All(mats, m => Assert.Same(mats[0], m));
+        }
     }
 }

@@ -29,4 +29,15 @@ public class StartTests
         Assert.Equal(scene, Engine.CurrentScene);
         Harness.NoExceptions();
     }
+
+    [Fact]
+    public void StartScreenCountsAGalaxyLeftWithoutACount()
+    {
+        Harness.Boot("1intro");
+        Assert.True(StateManager.Instance.getTotalPlanetNumber(0) > 0);
+        StateManager.Instance.setTotalPlanetNumber(2, 0);
+        Harness.Do("wait 3");
+        Assert.True(StateManager.Instance.getTotalPlanetNumber(2) > 0);
+        Harness.NoExceptions();
+    }
 }

@@ -126,4 +126,13 @@ public class WordTests
         Assert.Equal(7, gen.size_x);
         Harness.NoExceptions();
     }
+
+    [Fact]
+    public void WideLowWordGridStaysInsideItsRows()
+    {
+        Harness.Boot();
+        for (int n = 0; n < 10; n++)
+            PuzzleGenerateParameters.create(32, 5, 8, true, true);   // wider than 15: bands cut from top and bottom
+        Harness.NoExceptions();
+    }
 }
