@@ -64,11 +64,11 @@ public class RulesTests
         Harness.Boot();
         StateManager s = StateManager.Instance;
         var seeds = new HashSet<int>();
-        foreach (StateManager.PuzzleMode mode in new[] { StateManager.PuzzleMode.spatial, StateManager.PuzzleMode.word })
-            for (s.currentGalaxy = 0; s.currentGalaxy < StateManager.maxNbGalaxys; s.currentGalaxy++)
-                for (s.currentLevel = 0; s.currentLevel < StateManager.maxNbLevels; s.currentLevel++)
+        foreach (StateManager.PuzzleMode mode in new[] { StateManager.PuzzleMode.word, StateManager.PuzzleMode.spatial })
+            for (int galaxy = 0; galaxy < StateManager.maxNbGalaxys; galaxy++)
+                for (int level = 0; level < StateManager.maxNbLevels; level++)
                 {
-                    s.mode = mode;
+                    s.mode = mode; s.currentGalaxy = galaxy; s.currentLevel = level;
                     Assert.True(seeds.Add(s.GetSeed()));
                 }
     }
