@@ -27,7 +27,7 @@ public class SelectChildAfterDrag : MonoBehaviour {
 	void OnDoubleTap() {
 		puzzleManager.centerMe();
 		// A double tap also resets the zoom to 70 degrees.
-		Camera.main.fieldOfView = 70;
+		Camera.main.fieldOfView = PuzzleManagerSystem.initFieldOfView;
 	}
 
 	void OnPinch( PinchGesture gesture )
