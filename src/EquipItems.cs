@@ -20,7 +20,7 @@ public class EquipItems : MonoBehaviour
 			if (eq == null) eq = gameObject.AddComponent<InvEquipment>();
 			// The integer Random.Range excludes its maximum, so quality is one of Quality values
 			// 0-11.
-			int quality = 12;
+			int qualityLevels = (int)InvGameItem.Quality._LastDoNotUse;
 
 			// Go through all items and add them to the character's equipment
 			for (int i = 0, imax = itemIDs.Length; i < imax; ++i)
@@ -31,7 +31,7 @@ public class EquipItems : MonoBehaviour
 				if (bi != null)
 				{
 					InvGameItem item = new InvGameItem(id, bi);
-					item.quality = (InvGameItem.Quality)Random.Range(0, quality);
+					item.quality = (InvGameItem.Quality)Random.Range(0, qualityLevels);
 					item.itemLevel = NGUITools.RandomRange(bi.minItemLevel, bi.maxItemLevel);
 					eq.Equip(item);
 				}

@@ -15,7 +15,7 @@ public class EquipRandomItem : MonoBehaviour
 		List<InvBaseItem> bases = InvDatabase.list[0].items;
 		if (bases.Count == 0) return;
 
-		int quality = 12;
+		int qualityLevels = (int)InvGameItem.Quality._LastDoNotUse;
 
 		// Select a random item
 		int index = UnityEngine.Random.Range(0, bases.Count);
@@ -24,7 +24,7 @@ public class EquipRandomItem : MonoBehaviour
 		// Create a new item
 		InvGameItem item = new InvGameItem(index, bi);
 		// The integer Random.Range excludes 12, so quality is 0-11.
-		item.quality = (InvGameItem.Quality)UnityEngine.Random.Range(0, quality);
+		item.quality = (InvGameItem.Quality)UnityEngine.Random.Range(0, qualityLevels);
 		item.itemLevel = NGUITools.RandomRange(bi.minItemLevel, bi.maxItemLevel);
 
 		// Immediately equip the item
