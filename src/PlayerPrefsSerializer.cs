@@ -21,16 +21,16 @@ public class PlayerPrefsSerializer
 	{
 		MemoryStream memoryStream = new MemoryStream ();
 		bf.Serialize (memoryStream, serializableObject);
-		string en = System.Convert.ToBase64String (memoryStream.ToArray ());
+		string encoded = System.Convert.ToBase64String (memoryStream.ToArray ());
 		
-		PlayerPrefs.SetString (prefKey, en);
+		PlayerPrefs.SetString (prefKey, encoded);
 	}
 
 	public static T Load<T> (string prefKey)
 	{
 		if (PlayerPrefs.HasKey (prefKey)) {
-			string st = PlayerPrefs.GetString (prefKey);
-			MemoryStream memoryStream = new MemoryStream (System.Convert.FromBase64String (st));
+			string stored = PlayerPrefs.GetString (prefKey);
+			MemoryStream memoryStream = new MemoryStream (System.Convert.FromBase64String (stored));
 			bf.Binder = new SavedTypesBinder (typeof(T));
 			T val = (T)bf.Deserialize (memoryStream);
 			return val;	
