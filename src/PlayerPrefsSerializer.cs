@@ -32,8 +32,7 @@ public class PlayerPrefsSerializer
 			string stored = PlayerPrefs.GetString (prefKey);
 			MemoryStream memoryStream = new MemoryStream (System.Convert.FromBase64String (stored));
 			bf.Binder = new SavedTypesBinder (typeof(T));
-			T val = (T)bf.Deserialize (memoryStream);
-			return val;	
+			return (T)bf.Deserialize (memoryStream);
 		} else {
 			return default(T);
 		}
@@ -43,16 +42,14 @@ public class PlayerPrefsSerializer
 	{
 		MemoryStream memoryStream = new MemoryStream ();
 		bf.Serialize (memoryStream, serializableObject);
-		string en = System.Convert.ToBase64String (memoryStream.ToArray ());
-		return en;
+		return System.Convert.ToBase64String (memoryStream.ToArray ());
 	}
 
 	public static T Decode<T> (string serialized)
 	{
 		MemoryStream memoryStream = new MemoryStream (System.Convert.FromBase64String (serialized));
 		bf.Binder = new SavedTypesBinder (typeof(T));
-		T val = (T)bf.Deserialize (memoryStream);		
-		return val;
+		return (T)bf.Deserialize (memoryStream);
 	}
 
 	// Reads back only the type asked for and the game's and the engine's own types (those the
