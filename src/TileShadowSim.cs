@@ -36,26 +36,26 @@ public class TileShadowSim : MonoBehaviour
         {
             rot -= 360;
         }
-        float aux;
+        float fraction;
         if (rot <= 90)
         {
-            aux = 0;
+            fraction = 0;
             result = Color.black;
         }
         else if (rot <= 180)
         {
-            aux = (rot - 90) / 90;
-            result = new Color(aux, aux, aux);
+            fraction = (rot - 90) / 90;
+            result = new Color(fraction, fraction, fraction);
         }
         else if (rot <= 270)
         {
-            aux = 1;
+            fraction = 1;
             result = Color.white;
         }
         else if (rot <= 360)
         {
-            aux = (rot - 270) / 90;
-            result = new Color(1-aux, 1 - aux, 1 - aux);
+            fraction = (rot - 270) / 90;
+            result = new Color(1-fraction, 1 - fraction, 1 - fraction);
         }
         return result;
     }
