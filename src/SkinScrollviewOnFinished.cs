@@ -24,18 +24,18 @@ public class SkinScrollviewOnFinished : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-		float newRotation = scrollview.clipOffset.x;
+		float scrollOffset = scrollview.clipOffset.x;
 		for (int i = 0; i < labels.Length; i++) {
 			if (labels [i] == null) {
 				return;
 			}
 			// Each 300-unit span of clip offset maps to one label; an offset of 650 picks index 2.
-			if (newRotation >= i * 300 && newRotation < 300 + i * 300) {
+			if (scrollOffset >= i * 300 && scrollOffset < 300 + i * 300) {
 				selectSkin (labels [i]);
 				break;
 			}
 		}
 		// 1200 units of scroll make one full turn; an offset of 300 gives 90 degrees.
-		skyboxMover.moveAngle (newRotation * 360f / (300 * 4));
+		skyboxMover.moveAngle (scrollOffset * 360f / (300 * 4));
 	}
 }
