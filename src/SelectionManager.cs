@@ -31,16 +31,16 @@ public class SelectionManager : MonoBehaviour {
 		}
 	}
 
-	private static void selectShape( GameObject gameObject  ) {
+	private static void selectShape( GameObject shape  ) {
 		// The same light is moved for each child, so the last lit child keeps it; the loop stops
 		// at the first child without a collider.
-		foreach (Transform child in gameObject.transform) {
+		foreach (Transform child in shape.transform) {
 				
 			if ( child.GetComponent<Collider>() != null ) {
 				Color end = Color.white;
 				Color start = Color.black;
 				// The light sits one unit toward negative Z from the collider centre.
-				createSelectionLight( gameObject, child.GetComponent<Collider>().bounds.center + new Vector3( 0,0, -1) , 3 , start , end );
+				createSelectionLight( shape, child.GetComponent<Collider>().bounds.center + new Vector3( 0,0, -1) , 3 , start , end );
 			} else {
 				break;
 
@@ -56,7 +56,7 @@ public class SelectionManager : MonoBehaviour {
 		lightGameObject.transform.position = FARAWAY;
 	}
 
-	private static void createSelectionLight( GameObject gameObject , Vector3 position , float intensity , Color initColor , Color endColor ) {
+	private static void createSelectionLight( GameObject shape , Vector3 position , float intensity , Color initColor , Color endColor ) {
 		Light light = null;
 		if( lightGameObject == null )
 		{
@@ -77,7 +77,7 @@ public class SelectionManager : MonoBehaviour {
 
 
 		lightGameObject.transform.position = position;
-		lightGameObject.transform.parent = gameObject.transform;
+		lightGameObject.transform.parent = shape.transform;
 		lightGameObject.SetActive(true);
 
 		iTween.ColorTo(lightGameObject, iTween.Hash( "color" ,
