@@ -1,4 +1,4 @@
-// The command layer of the start: one typed line (GUIDE.md "The start") is executed against the engine
+// The command layer of the start: one typed line is executed against the engine
 // stand-in, as the player's input would reach the game, and what it prints is returned.
 using System;
 using System.Collections.Generic;

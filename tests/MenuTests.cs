@@ -1,4 +1,4 @@
-// Jobs 1-5: start screen demo, start-screen menus, play, level select and the system scene, each run
+// Start screen demo, start-screen menus, play, level select and the system scene, each run
 // through the player's scenes and commands.
 using System.Linq;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// Job 13: the newsletter form of the start screen (MailChimpUI) and the in-game address box
+// The newsletter form of the start screen (MailChimpUI) and the in-game address box
 // (PuzzleManager.postEmailAddress), both answered by the in-memory MailChimpCore list.
 using UnityEngine;
 using Xunit;

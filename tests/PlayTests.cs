@@ -1,5 +1,5 @@
 // Playing a planet from the player's start: win by drags, loss by energy, the in-game menus, the
-// tutorial, the puzzle of the day, the demo limit and ads (GUIDE.md jobs 6, 7, 10, 11).
+// tutorial, the puzzle of the day, the demo limit and ads.
 using System.Globalization;
 using System.Linq;
 using System.Reflection;

@@ -1,4 +1,4 @@
-// Purchases through the billing stand-in (job 12): fulfilment on each scene's manager, saving, the
+// Purchases through the billing stand-in: fulfilment on each scene's manager, saving, the
 // thank-you panels, and restore.
 using System.Linq;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// Word puzzles from the player's start (GUIDE.md job 9): word galaxies owned, the words toggle in
+// Word puzzles from the player's start: word galaxies owned, the words toggle in
 // level select, a word planet: its letters, a wrong placement (red rows, no win), the right one (win).
 using System.Globalization;
 using System.Linq;
