@@ -137,8 +137,7 @@ namespace UnityEngine
         // Active scene objects only, by name or by a/b/c path.
         public static GameObject Find(string name)
         {
-            GameObject found = Engine.FindObject(name, true);
-            return found;
+            return Engine.FindObject(name, true);
         }
         public static GameObject FindWithTag(string tag)
         {
