@@ -132,24 +132,24 @@ static class Scene3Game
 
         // game-over panel: results, stars, rewards, next level
         GameObject panelGameOver = SceneKit.Panel("PanelGameOver", ui);
-        Transform go = panelGameOver.transform;
-        UILabel labelGameOverTitle = TweenedLabel("LabelGameOverTitle", go, new Vector3(0f, 250f, 0f));
-        UILabel labelGameOverTime = TweenedLabel("LabelGameOverTime", go, new Vector3(0f, 150f, 0f));
-        UILabel labelExtraReward = TweenedLabel("LabelExtraReward", go, new Vector3(0f, -150f, 0f));
-        UILabel labelStarTitle = TweenedLabel("LabelStarTitle", go, new Vector3(-200f, 50f, 0f));
-        UILabel labelStar = TweenedLabel("LabelStar", go, new Vector3(-50f, 50f, 0f));
+        Transform gameOver = panelGameOver.transform;
+        UILabel labelGameOverTitle = TweenedLabel("LabelGameOverTitle", gameOver, new Vector3(0f, 250f, 0f));
+        UILabel labelGameOverTime = TweenedLabel("LabelGameOverTime", gameOver, new Vector3(0f, 150f, 0f));
+        UILabel labelExtraReward = TweenedLabel("LabelExtraReward", gameOver, new Vector3(0f, -150f, 0f));
+        UILabel labelStarTitle = TweenedLabel("LabelStarTitle", gameOver, new Vector3(-200f, 50f, 0f));
+        UILabel labelStar = TweenedLabel("LabelStar", gameOver, new Vector3(-50f, 50f, 0f));
         labelStar.text = "0";
-        GameObject spriteStar1 = Star("SpriteStar1", go, new Vector3(-150f, -20f, 0f), labelStar.transform.localPosition);
-        GameObject spriteStar2 = Star("SpriteStar2", go, new Vector3(0f, 0f, 0f), labelStar.transform.localPosition);
-        GameObject spriteStar3 = Star("SpriteStar3", go, new Vector3(150f, -20f, 0f), labelStar.transform.localPosition);
-        GameObject texPlanet = SceneKit.Make("TextureGameOverPlanet", go, typeof(UITexture));
+        GameObject spriteStar1 = Star("SpriteStar1", gameOver, new Vector3(-150f, -20f, 0f), labelStar.transform.localPosition);
+        GameObject spriteStar2 = Star("SpriteStar2", gameOver, new Vector3(0f, 0f, 0f), labelStar.transform.localPosition);
+        GameObject spriteStar3 = Star("SpriteStar3", gameOver, new Vector3(150f, -20f, 0f), labelStar.transform.localPosition);
+        GameObject texPlanet = SceneKit.Make("TextureGameOverPlanet", gameOver, typeof(UITexture));
         Tween<TweenPosition>(texPlanet, tp => { tp.from = new Vector3(800f, 0f, 0f); tp.to = new Vector3(300f, 0f, 0f); tp.duration = 1f; });
-        UISprite spriteRewardedItems = SceneKit.Sprite("SpriteRewardedItems", go, "33");
-        UILabel labelRewardedPowerupNumber = SceneKit.Label("LabelRewardedPowerupNumber", go, "");
-        GameObject buttonNext = Button("ButtonNext", go, manager, "nextLevel", "Next").gameObject;
-        Button("ButtonRestartGameOver", go, manager, "restart", "Replay");
-        Button("ButtonQuitGameOver", go, manager, "askForQuitting", "Back to the system");
-        GameObject buyButtonGameOver = Button("BuyButtonGameOver", go, manager, "buyMoreItems", "Buy more").gameObject;
+        UISprite spriteRewardedItems = SceneKit.Sprite("SpriteRewardedItems", gameOver, "33");
+        UILabel labelRewardedPowerupNumber = SceneKit.Label("LabelRewardedPowerupNumber", gameOver, "");
+        GameObject buttonNext = Button("ButtonNext", gameOver, manager, "nextLevel", "Next").gameObject;
+        Button("ButtonRestartGameOver", gameOver, manager, "restart", "Replay");
+        Button("ButtonQuitGameOver", gameOver, manager, "askForQuitting", "Back to the system");
+        GameObject buyButtonGameOver = Button("BuyButtonGameOver", gameOver, manager, "buyMoreItems", "Buy more").gameObject;
 
         // viral offer (unused by the code path, still wired)
         GameObject panelViral = SceneKit.Panel("PanelViral", ui);
