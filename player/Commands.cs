@@ -248,7 +248,7 @@ public static class Commands
         Vector2 p = ScreenPoint(go);
         TapGesture g = new TapGesture { Position = p, StartPosition = p, Selection = go, Fingers = Fingers(p, p),
                                         State = GestureRecognitionState.Recognized, Taps = twice ? 2 : 1 };
-        UICamera.hoveredObject = go.layer == 8 ? go : null;
+        UICamera.hoveredObject = go.layer == Scene3Game.UILayer ? go : null;
         Send(go, twice ? "OnDoubleTap" : "OnTap", g);
         if (!twice)
         {
@@ -289,7 +289,7 @@ public static class Commands
             float t = 1f - (float)Math.Pow(1f - Math.Min(i, frames) / (float)frames, 3);
             Vector2 pos = Vector2.Lerp(start, end, t);
             Vector2 uiPos = Vector2.Lerp(uiFrom, new Vector2(x, y), t);
-            if (go.layer == 8) go.SendMessage("OnDrag", uiPos - uiPrev, SendMessageOptions.DontRequireReceiver);
+            if (go.layer == Scene3Game.UILayer) go.SendMessage("OnDrag", uiPos - uiPrev, SendMessageOptions.DontRequireReceiver);
             uiPrev = uiPos;
             g.Fingers = Fingers(pos, prev);
             g.Position = pos;

@@ -172,7 +172,7 @@ public static class SceneKit
     public static Camera UIRoot(out Transform root)
     {
         GameObject r = new GameObject("UI Root");
-        r.layer = 8;
+        r.layer = Scene3Game.UILayer;
         root = r.transform;
         GameObject camGo = Make("Camera", root, typeof(Camera), typeof(UICamera));
         Camera cam = camGo.GetComponent<Camera>();
@@ -202,7 +202,7 @@ public static class SceneKit
         g.lettersPanel = lettersPanel;
         g.uiCamera = uiCamera;
         GameObject letter = Prefab("letter", typeof(UILabel), typeof(UIFollowTarget));
-        letter.layer = 8;
+        letter.layer = Scene3Game.UILayer;
         g.letterPrefab = letter;
         g.shapes = new List<GameObject>();
         g.statics = new List<GameObject>();
