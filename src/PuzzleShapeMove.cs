@@ -77,12 +77,12 @@ public class PuzzleShapeMove : MonoBehaviour {
 			}
 		
 		
-			bool vvalidateEffects = true;
+			bool snapIntoPlace = true;
 		
 			// A shape whose position and rotation are all frozen has already been placed, so a tap
 			// on it only rotates it and never re-snaps it.
 			if (rigidbody.constraints == (RigidbodyConstraints.FreezePositionX | RigidbodyConstraints.FreezePositionY | RigidbodyConstraints.FreezePositionZ | RigidbodyConstraints.FreezeRotation)){
-				vvalidateEffects = false;
+				snapIntoPlace = false;
 			}
 			// Unfreezes X/Y movement and Z rotation, so a placed shape comes off the grid again on
 			// tap.
@@ -93,12 +93,12 @@ public class PuzzleShapeMove : MonoBehaviour {
 				rigidbody.angularVelocity = Vector3.zero;
 			}
 			
-			int initParams = checkIfOverGrid();
+			int overGrid = checkIfOverGrid();
 			// checkIfOverGrid also moves the shape to z = -1 and may push it away when it overlaps
 			// another tile (result 2); snapping happens only on 1.
-			vvalidateEffects = vvalidateEffects && initParams == 1;
+			snapIntoPlace = snapIntoPlace && overGrid == 1;
 			
-			if (vvalidateEffects)
+			if (snapIntoPlace)
 			{
 				putInPosition();
 			}else{
