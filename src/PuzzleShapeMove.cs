@@ -447,7 +447,7 @@ public class PuzzleShapeMove : MonoBehaviour {
 			}
 			
 			
-			bool vvisible = false;
+			bool offScreen = false;
 			// Also resets each child collider to solid unless the shape is held. The shape counts as
 			// off screen as soon as any rendered child is not visible.
 			foreach (Transform child in transform) 
@@ -464,25 +464,25 @@ public class PuzzleShapeMove : MonoBehaviour {
 				}
 				if (!rend.isVisible) 
 				{
-					vvisible = true;
+					offScreen = true;
 					break;
 				}
 				
 			}
 			
 			
-			if (vvisible) 
+			if (offScreen) 
 			{
 				// While off screen the children are triggers, so the shape can pass through others
 				// on its way back toward the frame.
 				DisableChildColliders(false);
 				
 				Vector3 direction = frame.transform.position - transform.position;
-				float fMaxMagni = direction.magnitude;
+				float distanceToFrame = direction.magnitude;
 				if (!rigidbody.isKinematic){
-					// Constant 5-unit force toward the frame; fMaxMagni of zero (shape exactly on
+					// Constant 5-unit force toward the frame; distanceToFrame of zero (shape exactly on
 					// the frame) would divide by zero.
-					rigidbody.AddForce(5*direction/fMaxMagni, ForceMode.Force);
+					rigidbody.AddForce(5*direction/distanceToFrame, ForceMode.Force);
 				}
 			}
 		}
