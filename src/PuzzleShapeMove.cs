@@ -177,12 +177,12 @@ public class PuzzleShapeMove : MonoBehaviour {
 		// collider's parent.
 		if (col.collider.gameObject.layer == 12){
 			
-			Rigidbody colRigidbody = this.GetComponent<Rigidbody>();
+			Rigidbody thisRigidbody = this.GetComponent<Rigidbody>();
 			Rigidbody rigidbodyOtherObject = col.collider.transform.parent.GetComponent<Rigidbody>();
 			// No sound when either body is kinematic (being dragged) or when both are already
 			// placed (FreezeAll).
-			if (colRigidbody != null && !colRigidbody.isKinematic && rigidbodyOtherObject != null && !rigidbodyOtherObject.isKinematic
-			    && !(colRigidbody.constraints == RigidbodyConstraints.FreezeAll && rigidbodyOtherObject.constraints == RigidbodyConstraints.FreezeAll))
+			if (thisRigidbody != null && !thisRigidbody.isKinematic && rigidbodyOtherObject != null && !rigidbodyOtherObject.isKinematic
+			    && !(thisRigidbody.constraints == RigidbodyConstraints.FreezeAll && rigidbodyOtherObject.constraints == RigidbodyConstraints.FreezeAll))
 			{
 				SoundManager.PlaySoundFX(puzzleManager.collisionSound, 1);
 			}
