@@ -834,7 +834,7 @@ public class PuzzleShapeMove : MonoBehaviour {
 							
 							// A parent without a rigidbody counts as a collision unless its name
 							// is "999999".
-							bool dif = !(obj.transform.parent.gameObject.name == string.Empty+999999);
+							bool dif = !(obj.transform.parent.gameObject.name == string.Empty+PuzzleGenerate.MAX_NB_SHAPES);
 							if (dif)
 							{
 								return dif;
