@@ -834,10 +834,10 @@ public class PuzzleShapeMove : MonoBehaviour {
 							
 							// A parent without a rigidbody counts as a collision unless its name
 							// is "999999".
-							bool dif = !(obj.transform.parent.gameObject.name == string.Empty+PuzzleGenerate.MAX_NB_SHAPES);
-							if (dif)
+							bool notSpecialStatic = !(obj.transform.parent.gameObject.name == string.Empty+PuzzleGenerate.MAX_NB_SHAPES);
+							if (notSpecialStatic)
 							{
-								return dif;
+								return notSpecialStatic;
 							}
 						}
 					}
