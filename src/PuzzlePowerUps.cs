@@ -514,14 +514,14 @@ public class PuzzlePowerUps : MonoBehaviour
 		pSMove.isTwisting=true;
 		
 		GameObject child = null;
-		int index2 = shape.transform.childCount - 1;
+		int childIndex = shape.transform.childCount - 1;
 		// Searches from the last child down for a "tile". Index 0 is never checked, so child 0 is
 		// used when nothing else matches.
 		do
 		{
-			child = shape.transform.GetChild(index2).gameObject;
-			index2--;
-		}while(child.tag != "tile" && index2 > 0);
+			child = shape.transform.GetChild(childIndex).gameObject;
+			childIndex--;
+		}while(child.tag != "tile" && childIndex > 0);
 		
 		// remember where we were
 		Vector3 initPos = child.transform.localPosition;
