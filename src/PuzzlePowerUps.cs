@@ -498,9 +498,9 @@ public class PuzzlePowerUps : MonoBehaviour
 
 		// childCount >= 0 is always true, so this only checks whether every shape is frozen.
 		if(rb != null && rb.constraints == RigidbodyConstraints.FreezeAll && shape.transform.childCount >= 0){
-			bool ifRBnull = rb != null;
-			bool ifRB = rb.constraints == RigidbodyConstraints.FreezeAll;
-			Debug.LogError("doMagmaTorch: rigidbody != null is " + ifRBnull + " & bFreezeAll="+ifRB);
+			bool hasRigidbody = rb != null;
+			bool isFrozen = rb.constraints == RigidbodyConstraints.FreezeAll;
+			Debug.LogError("doMagmaTorch: rigidbody != null is " + hasRigidbody + " & bFreezeAll="+isFrozen);
 			
 			SoundManager.PlaySoundFX(manager.rotateFail, 1.0f);
 			SoundManager.ResumeMusic();
