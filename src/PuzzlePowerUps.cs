@@ -651,7 +651,7 @@ public class PuzzlePowerUps : MonoBehaviour
 		box.isTrigger = true;
 		
 		// get colliders sizes so we can create shape collider
-		bool isFirst = false;
+		bool hasBounds = false;
 		Bounds bigBound = new Bounds (Vector3.zero, Vector3.zero);
 		
 		// fix rotation so bounds are nice!
@@ -664,11 +664,11 @@ public class PuzzlePowerUps : MonoBehaviour
 		for (int i = 0; i < shape.transform.childCount; i++) {
 			Renderer mr = shape.transform.GetChild(i).GetComponent<Renderer>();
 			if (mr != null){
-				if (isFirst){
+				if (hasBounds){
 					bigBound.Encapsulate(mr.bounds);
 				}else{
 					bigBound = mr.bounds;
-					isFirst = true;
+					hasBounds = true;
 				}
 			}
 		}
