@@ -573,7 +573,7 @@ public class PuzzlePowerUps : MonoBehaviour
 		// move shapes that shoud
 		moveShapesThatShouldDuringMagmaTorch(newShape, initPos);
 		
-		PuzzleTile pTile = (PuzzleTile)child.GetComponent<PuzzleTile>();
+		PuzzleTile pTile = child.GetComponent<PuzzleTile>();
 		if(pTile != null)
 		{
 			UILabel guiText = pTile.guitext;
