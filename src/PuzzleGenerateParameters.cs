@@ -628,8 +628,8 @@ public class PuzzleGenerateParameters
 		
 		Vector4 kmax = Vector4.zero;
 		
-		int gridNbWhiteMinMax = 0;
-		int gridNbWhite = 0;
+		int maxTilesInRow = 0;
+		int maxTilesInColumn = 0;
 		
 		
 		for(int i=0; i<size_x; i++) {
@@ -658,8 +658,8 @@ public class PuzzleGenerateParameters
 				}
 			}
 			
-			if(gridNbWhite < nbinline)
-				gridNbWhite = nbinline;
+			if(maxTilesInColumn < nbinline)
+				maxTilesInColumn = nbinline;
 		}
 		
 		for(int j=0; j<size_y; j++) {
@@ -670,14 +670,14 @@ public class PuzzleGenerateParameters
 					nbinline++;
 			}
 			
-			if(gridNbWhiteMinMax < nbinline)
-				gridNbWhiteMinMax = nbinline;
+			if(maxTilesInRow < nbinline)
+				maxTilesInRow = nbinline;
 		}
 	
 		// On grids with a side of 7 or less, the fullest row and the fullest column must reach
 		// full width and height, or the grid is rejected.
 		if(size_x <= 7 || size_y <= 7) {
-			if(gridNbWhiteMinMax < size_x || gridNbWhite < size_y)
+			if(maxTilesInRow < size_x || maxTilesInColumn < size_y)
 				return 0;
 		}
 
