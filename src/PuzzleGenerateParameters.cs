@@ -150,8 +150,7 @@ public class PuzzleGenerateParameters
 		for(int px=0; px<rpixels.Length; px++) {
 			// Row-major pixel index px is mapped back to column px % width and row px / width,
 			// then sampled bilinearly in 0..1 UV space.
-			Color g = source.GetPixelBilinear(incX*((float)px%targetWidth), incY*Mathf.Floor((float)(px/targetWidth)));
-			rpixels[px] = g;
+			rpixels[px] = source.GetPixelBilinear(incX*((float)px%targetWidth), incY*Mathf.Floor((float)(px/targetWidth)));
 		}
 		
 		result.SetPixels(rpixels, 0);
