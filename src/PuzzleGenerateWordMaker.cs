@@ -101,7 +101,7 @@ public class PuzzleGenerateWordMaker {
 			for(int i=0; i<grid_size_x; i++){
 				// Any grid value below 999999 is a free cell; 999999 and above marks a blocked
 				// cell that becomes a blank.
-				if(param.grid[i,line_num]<999999){
+				if(param.grid[i,line_num]<PuzzleGenerate.MAX_NB_SHAPES){
 					length++;
 				}
 			}
@@ -163,7 +163,7 @@ public class PuzzleGenerateWordMaker {
 			char[] findWordCharArray = newlyFoundWord.ToCharArray();
 			int count=0;
 			for(int i=0; i<grid_size_x; i++){
-				if(param.grid[i,line_num]<999999){ // A word can cross an empty slot, because words are further separated.
+				if(param.grid[i,line_num]<PuzzleGenerate.MAX_NB_SHAPES){ // A word can cross an empty slot, because words are further separated.
 					// Assumes the word has exactly `length` letters; a longer word is truncated, a
 					// shorter one throws when count passes its end.
 					array[i,line_num]=findWordCharArray[count];
