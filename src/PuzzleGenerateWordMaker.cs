@@ -89,8 +89,8 @@ public class PuzzleGenerateWordMaker {
 			initAll();
 		}
 
-		// Indexed [x, y] like param.grid, so each row is array[*, line_num].
-		char[,] array = new char[grid_size_x, grid_size_y];
+		// Indexed [x, y] like param.grid, so each row is letters[*, line_num].
+		char[,] letters = new char[grid_size_x, grid_size_y];
 			
 		// We process each line of the grid independently. 
 		for(int line_num=0; line_num<grid_size_y; line_num++)
@@ -160,21 +160,21 @@ public class PuzzleGenerateWordMaker {
 			if(timeout<0){
 				Debug.LogWarning("initWords infinite loop exiting");
 			}
-			char[] findWordCharArray = newlyFoundWord.ToCharArray();
+			char[] wordChars = newlyFoundWord.ToCharArray();
 			int count=0;
 			for(int i=0; i<grid_size_x; i++){
 				if(param.grid[i,line_num]<PuzzleGenerate.MAX_NB_SHAPES){ // A word can cross an empty slot, because words are further separated.
 					// Assumes the word has exactly `length` letters; a longer word is truncated, a
 					// shorter one throws when count passes its end.
-					array[i,line_num]=findWordCharArray[count];
+					letters[i,line_num]=wordChars[count];
 					count++;
 				}else{
-					array[i,line_num]=' ';
+					letters[i,line_num]=' ';
 				}
 			}
 		}
 		
-		return array;
+		return letters;
 	}
 
 	/// <summary>
