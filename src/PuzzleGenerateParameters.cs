@@ -150,8 +150,7 @@ public class PuzzleGenerateParameters
 		for(int px=0; px<rpixels.Length; px++) {
 			// Row-major pixel index px is mapped back to column px % width and row px / width,
 			// then sampled bilinearly in 0..1 UV space.
-			Color g = source.GetPixelBilinear(incX*((float)px%targetWidth), incY*Mathf.Floor((float)(px/targetWidth)));
-			rpixels[px] = g;
+			rpixels[px] = source.GetPixelBilinear(incX*((float)px%targetWidth), incY*Mathf.Floor((float)(px/targetWidth)));
 		}
 		
 		result.SetPixels(rpixels, 0);
@@ -628,8 +627,8 @@ public class PuzzleGenerateParameters
 		
 		Vector4 kmax = Vector4.zero;
 		
-		int gridNbWhiteMinMax = 0;
-		int gridNbWhite = 0;
+		int maxTilesInRow = 0;
+		int maxTilesInColumn = 0;
 		
 		
 		for(int i=0; i<size_x; i++) {
@@ -658,8 +657,8 @@ public class PuzzleGenerateParameters
 				}
 			}
 			
-			if(gridNbWhite < nbinline)
-				gridNbWhite = nbinline;
+			if(maxTilesInColumn < nbinline)
+				maxTilesInColumn = nbinline;
 		}
 		
 		for(int j=0; j<size_y; j++) {
@@ -670,14 +669,14 @@ public class PuzzleGenerateParameters
 					nbinline++;
 			}
 			
-			if(gridNbWhiteMinMax < nbinline)
-				gridNbWhiteMinMax = nbinline;
+			if(maxTilesInRow < nbinline)
+				maxTilesInRow = nbinline;
 		}
 	
 		// On grids with a side of 7 or less, the fullest row and the fullest column must reach
 		// full width and height, or the grid is rejected.
 		if(size_x <= 7 || size_y <= 7) {
-			if(gridNbWhiteMinMax < size_x || gridNbWhite < size_y)
+			if(maxTilesInRow < size_x || maxTilesInColumn < size_y)
 				return 0;
 		}
 

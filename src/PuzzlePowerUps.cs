@@ -498,9 +498,9 @@ public class PuzzlePowerUps : MonoBehaviour
 
 		// childCount >= 0 is always true, so this only checks whether every shape is frozen.
 		if(rb != null && rb.constraints == RigidbodyConstraints.FreezeAll && shape.transform.childCount >= 0){
-			bool ifRBnull = rb != null;
-			bool ifRB = rb.constraints == RigidbodyConstraints.FreezeAll;
-			Debug.LogError("doMagmaTorch: rigidbody != null is " + ifRBnull + " & bFreezeAll="+ifRB);
+			bool hasRigidbody = rb != null;
+			bool isFrozen = rb.constraints == RigidbodyConstraints.FreezeAll;
+			Debug.LogError("doMagmaTorch: rigidbody != null is " + hasRigidbody + " & bFreezeAll="+isFrozen);
 			
 			SoundManager.PlaySoundFX(manager.rotateFail, 1.0f);
 			SoundManager.ResumeMusic();
@@ -514,14 +514,14 @@ public class PuzzlePowerUps : MonoBehaviour
 		pSMove.isTwisting=true;
 		
 		GameObject child = null;
-		int index2 = shape.transform.childCount - 1;
+		int childIndex = shape.transform.childCount - 1;
 		// Searches from the last child down for a "tile". Index 0 is never checked, so child 0 is
 		// used when nothing else matches.
 		do
 		{
-			child = shape.transform.GetChild(index2).gameObject;
-			index2--;
-		}while(child.tag != "tile" && index2 > 0);
+			child = shape.transform.GetChild(childIndex).gameObject;
+			childIndex--;
+		}while(child.tag != "tile" && childIndex > 0);
 		
 		// remember where we were
 		Vector3 initPos = child.transform.localPosition;
@@ -573,7 +573,7 @@ public class PuzzlePowerUps : MonoBehaviour
 		// move shapes that shoud
 		moveShapesThatShouldDuringMagmaTorch(newShape, initPos);
 		
-		PuzzleTile pTile = (PuzzleTile)child.GetComponent<PuzzleTile>();
+		PuzzleTile pTile = child.GetComponent<PuzzleTile>();
 		if(pTile != null)
 		{
 			UILabel guiText = pTile.guitext;
@@ -651,7 +651,7 @@ public class PuzzlePowerUps : MonoBehaviour
 		box.isTrigger = true;
 		
 		// get colliders sizes so we can create shape collider
-		bool isFirst = false;
+		bool hasBounds = false;
 		Bounds bigBound = new Bounds (Vector3.zero, Vector3.zero);
 		
 		// fix rotation so bounds are nice!
@@ -664,11 +664,11 @@ public class PuzzlePowerUps : MonoBehaviour
 		for (int i = 0; i < shape.transform.childCount; i++) {
 			Renderer mr = shape.transform.GetChild(i).GetComponent<Renderer>();
 			if (mr != null){
-				if (isFirst){
+				if (hasBounds){
 					bigBound.Encapsulate(mr.bounds);
 				}else{
 					bigBound = mr.bounds;
-					isFirst = true;
+					hasBounds = true;
 				}
 			}
 		}

@@ -77,12 +77,12 @@ public class PuzzleShapeMove : MonoBehaviour {
 			}
 		
 		
-			bool vvalidateEffects = true;
+			bool snapIntoPlace = true;
 		
 			// A shape whose position and rotation are all frozen has already been placed, so a tap
 			// on it only rotates it and never re-snaps it.
 			if (rigidbody.constraints == (RigidbodyConstraints.FreezePositionX | RigidbodyConstraints.FreezePositionY | RigidbodyConstraints.FreezePositionZ | RigidbodyConstraints.FreezeRotation)){
-				vvalidateEffects = false;
+				snapIntoPlace = false;
 			}
 			// Unfreezes X/Y movement and Z rotation, so a placed shape comes off the grid again on
 			// tap.
@@ -93,12 +93,12 @@ public class PuzzleShapeMove : MonoBehaviour {
 				rigidbody.angularVelocity = Vector3.zero;
 			}
 			
-			int initParams = checkIfOverGrid();
+			int overGrid = checkIfOverGrid();
 			// checkIfOverGrid also moves the shape to z = -1 and may push it away when it overlaps
 			// another tile (result 2); snapping happens only on 1.
-			vvalidateEffects = vvalidateEffects && initParams == 1;
+			snapIntoPlace = snapIntoPlace && overGrid == 1;
 			
-			if (vvalidateEffects)
+			if (snapIntoPlace)
 			{
 				putInPosition();
 			}else{
@@ -177,12 +177,12 @@ public class PuzzleShapeMove : MonoBehaviour {
 		// collider's parent.
 		if (col.collider.gameObject.layer == 12){
 			
-			Rigidbody colRigidbody = this.GetComponent<Rigidbody>();
+			Rigidbody thisRigidbody = this.GetComponent<Rigidbody>();
 			Rigidbody rigidbodyOtherObject = col.collider.transform.parent.GetComponent<Rigidbody>();
 			// No sound when either body is kinematic (being dragged) or when both are already
 			// placed (FreezeAll).
-			if (colRigidbody != null && !colRigidbody.isKinematic && rigidbodyOtherObject != null && !rigidbodyOtherObject.isKinematic
-			    && !(colRigidbody.constraints == RigidbodyConstraints.FreezeAll && rigidbodyOtherObject.constraints == RigidbodyConstraints.FreezeAll))
+			if (thisRigidbody != null && !thisRigidbody.isKinematic && rigidbodyOtherObject != null && !rigidbodyOtherObject.isKinematic
+			    && !(thisRigidbody.constraints == RigidbodyConstraints.FreezeAll && rigidbodyOtherObject.constraints == RigidbodyConstraints.FreezeAll))
 			{
 				SoundManager.PlaySoundFX(puzzleManager.collisionSound, 1);
 			}
@@ -447,7 +447,7 @@ public class PuzzleShapeMove : MonoBehaviour {
 			}
 			
 			
-			bool vvisible = false;
+			bool offScreen = false;
 			// Also resets each child collider to solid unless the shape is held. The shape counts as
 			// off screen as soon as any rendered child is not visible.
 			foreach (Transform child in transform) 
@@ -464,25 +464,25 @@ public class PuzzleShapeMove : MonoBehaviour {
 				}
 				if (!rend.isVisible) 
 				{
-					vvisible = true;
+					offScreen = true;
 					break;
 				}
 				
 			}
 			
 			
-			if (vvisible) 
+			if (offScreen) 
 			{
 				// While off screen the children are triggers, so the shape can pass through others
 				// on its way back toward the frame.
 				DisableChildColliders(false);
 				
 				Vector3 direction = frame.transform.position - transform.position;
-				float fMaxMagni = direction.magnitude;
+				float distanceToFrame = direction.magnitude;
 				if (!rigidbody.isKinematic){
-					// Constant 5-unit force toward the frame; fMaxMagni of zero (shape exactly on
+					// Constant 5-unit force toward the frame; distanceToFrame of zero (shape exactly on
 					// the frame) would divide by zero.
-					rigidbody.AddForce(5*direction/fMaxMagni, ForceMode.Force);
+					rigidbody.AddForce(5*direction/distanceToFrame, ForceMode.Force);
 				}
 			}
 		}
@@ -834,10 +834,10 @@ public class PuzzleShapeMove : MonoBehaviour {
 							
 							// A parent without a rigidbody counts as a collision unless its name
 							// is "999999".
-							bool dif = !(obj.transform.parent.gameObject.name == string.Empty+999999);
-							if (dif)
+							bool notSpecialStatic = !(obj.transform.parent.gameObject.name == string.Empty+PuzzleGenerate.MAX_NB_SHAPES);
+							if (notSpecialStatic)
 							{
-								return dif;
+								return notSpecialStatic;
 							}
 						}
 					}
