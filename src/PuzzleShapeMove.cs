@@ -569,8 +569,8 @@ public class PuzzleShapeMove : MonoBehaviour {
 		float posY = transform.position.y + deltas[1];
 		Rigidbody rigidbody = GetComponent<Rigidbody>();
 		rigidbody.constraints = RigidbodyConstraints.FreezeAll;
-		// Placed shapes rest at z = -0.11, inside the 0.0003 band FixedUpdate ignores... no:
-		// outside it, so FixedUpdate keeps re-running the grid check while placed.
+		// Placed shapes rest at z = -0.11, outside the 0.0003 band FixedUpdate ignores, so
+		// FixedUpdate keeps re-running the grid check while placed.
 		transform.position = new Vector3(posX, posY, -0.11f);
 		if (!shapeEffects) {
 			init();
