@@ -24,11 +24,11 @@ public class SoundManager : MonoBehaviour {
 
 		// Needs three AudioSources in the order music, effects, magnet; with fewer, the indexing
 		// throws.
-		AudioSource[] tt = GetComponents<AudioSource> ();
+		AudioSource[] sources = GetComponents<AudioSource> ();
 
-		AudioSourceMusic = tt [0];
-		AudioSourceFX = tt [1];
-		AudioSourceMagnet = tt [2];
+		AudioSourceMusic = sources [0];
+		AudioSourceFX = sources [1];
+		AudioSourceMagnet = sources [2];
 		
 		AudioSourceMusic.volume = 0.5f;
 		AudioSourceFX.volume = 0.8f;
