@@ -55,14 +55,14 @@ public class PuzzleGenerateIntro : PuzzleGenerate {
             // in one.
             if (galax < 9 &&  StateManager.Instance.getTotalPlanetNumber(galax)==0) {
 
-                float tt = Time.realtimeSinceStartup;
+                float timeSpent = Time.realtimeSinceStartup;
                 makePuzzlesFromBigShip(galax, true, true, true);
                 galax++;
-                tt = Time.realtimeSinceStartup - tt;
+                timeSpent = Time.realtimeSinceStartup - timeSpent;
 
                 // Logged as an error so the timing shows in error-only logs; galax is already
                 // incremented, so the printed index is one higher than the one processed.
-                Debug.LogError("PuzzleGenerateIntro.manageDemo - time spent to count levels for galax" + galax + ": " + tt);
+                Debug.LogError("PuzzleGenerateIntro.manageDemo - time spent to count levels for galax" + galax + ": " + timeSpent);
 
                 yield return new WaitForEndOfFrame();
             } else {
