@@ -48,12 +48,12 @@ public class PuzzleGenerateIntro : PuzzleGenerate {
         while (true) {
             // Galaxes that already have a count are passed over, so one with no count is still
             // reached.
-            while (galax < 9 && StateManager.Instance.getTotalPlanetNumber(galax) != 0) {
+            while (galax < StateManager.maxNbGalaxys && StateManager.Instance.getTotalPlanetNumber(galax) != 0) {
                 galax++;
             }
             // One galax is handled per pass, so this work is spread over frames rather than done
             // in one.
-            if (galax < 9 &&  StateManager.Instance.getTotalPlanetNumber(galax)==0) {
+            if (galax < StateManager.maxNbGalaxys &&  StateManager.Instance.getTotalPlanetNumber(galax)==0) {
 
                 float timeSpent = Time.realtimeSinceStartup;
                 makePuzzlesFromBigShip(galax, true, true, true);
