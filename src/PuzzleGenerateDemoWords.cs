@@ -191,7 +191,7 @@ public class PuzzleGenerateDemoWords : PuzzleGenerate {
 			
 			// Random z spin in degrees; beta is a direction in radians (0 to about 2π) for the
 			// start point 20 units out.
-			float allpha = Random.Range(0.0f, 359.0f);
+			float alpha = Random.Range(0.0f, 359.0f);
 			float beta = Random.Range(0.0f, 6.28f);
 			iTween.MoveFrom(
 				s,
@@ -207,7 +207,7 @@ public class PuzzleGenerateDemoWords : PuzzleGenerate {
 			iTween.RotateFrom(
 				s,
 				iTween.Hash(
-					"rotation", new Vector3(5, 5, allpha),
+					"rotation", new Vector3(5, 5, alpha),
 					"time", time,
 					"easetype", iTween.EaseType.linear
 				)

@@ -227,7 +227,7 @@ public class PuzzleGenerateIntro : PuzzleGenerate {
 				fixTextureUV(trans.GetComponent<Renderer>().material);
 			}
 			
-			float allpha = UnityEngine.Random.Range(0.0f, 359.0f);
+			float alpha = UnityEngine.Random.Range(0.0f, 359.0f);
 			float beta = UnityEngine.Random.Range(0.0f, 6.28f);
             iTween.MoveFrom(
                 s,
@@ -243,7 +243,7 @@ public class PuzzleGenerateIntro : PuzzleGenerate {
             iTween.RotateFrom(
                 s,
                 iTween.Hash(
-                    "rotation", new Vector3(5, 5, allpha),
+                    "rotation", new Vector3(5, 5, alpha),
                     "time", time,
                     "easetype", iTween.EaseType.linear
                 )
