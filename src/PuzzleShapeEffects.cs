@@ -145,17 +145,17 @@ public class PuzzleShapeEffects : MonoBehaviour {
 				}
 
 
-				GameObject poweruPPref;
+				GameObject hitPrefab;
 				// The effects cycle purple, green, blue across the children in order.
 				if (index % 3 == 0)
-					poweruPPref = puzzleManager.powerups.largeHitPurpleBPrefab;
+					hitPrefab = puzzleManager.powerups.largeHitPurpleBPrefab;
 				else if (index % 3 == 1)
-					poweruPPref = puzzleManager.powerups.largeHitGreenBPrefab;
+					hitPrefab = puzzleManager.powerups.largeHitGreenBPrefab;
 				else
-					poweruPPref = puzzleManager.powerups.largeHitBlueBPrefab;
+					hitPrefab = puzzleManager.powerups.largeHitBlueBPrefab;
 
 				index++;
-				GameObject go = (GameObject) Instantiate(poweruPPref);
+				GameObject go = (GameObject) Instantiate(hitPrefab);
 				go.transform.parent = child;
 				go.transform.localPosition = Vector3.zero;
 				// The effect is parented to the child, so this scale is relative to the child's
