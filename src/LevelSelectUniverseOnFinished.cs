@@ -122,8 +122,8 @@ public class LevelSelectUniverseOnFinished : MonoBehaviour
 			// Wait 0.1 s of stillness and fill the label only once while it is empty.
 			if ((Time.realtimeSinceStartup - lastTime > 0.1f) && labelUnlockConditions.text.Length == 0)
 			{
-				int number = StateManager.Instance.getTotalPlanetNumber(previous - 1) - StateManager.Instance.getTopLevelCleared(previous - 1);
-				labelUnlockConditions.text = "Finish " + number + " planets\nin galaxy " + previous + "\nto unlock";
+				int planetsLeft = StateManager.Instance.getTotalPlanetNumber(previous - 1) - StateManager.Instance.getTopLevelCleared(previous - 1);
+				labelUnlockConditions.text = "Finish " + planetsLeft + " planets\nin galaxy " + previous + "\nto unlock";
 			}
 
 			return;
