@@ -89,13 +89,13 @@ public class PuzzleBigShip : MonoBehaviour {
 		changeMusic (UnityEngine.Random.Range (2, musics.Length));	// a partir de 2 sino el sonido de tiempo limite se usa en juegos normales
 	}
 
-	void changeMusic (int music)
+	void changeMusic (int musicIndex)
 	{
 
 		if (timeLeft>0) {
 			currentMusic = musicTimeLimited;
 		} else {
-			currentMusic = musics [music];
+			currentMusic = musics [musicIndex];
 		}
 
 		SoundManager.PlayMusic (currentMusic);
