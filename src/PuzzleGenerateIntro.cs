@@ -48,21 +48,21 @@ public class PuzzleGenerateIntro : PuzzleGenerate {
         while (true) {
             // Galaxes that already have a count are passed over, so one with no count is still
             // reached.
-            while (galax < 9 && StateManager.Instance.getTotalPlanetNumber(galax) != 0) {
+            while (galax < StateManager.maxNbGalaxys && StateManager.Instance.getTotalPlanetNumber(galax) != 0) {
                 galax++;
             }
             // One galax is handled per pass, so this work is spread over frames rather than done
             // in one.
-            if (galax < 9 &&  StateManager.Instance.getTotalPlanetNumber(galax)==0) {
+            if (galax < StateManager.maxNbGalaxys &&  StateManager.Instance.getTotalPlanetNumber(galax)==0) {
 
-                float tt = Time.realtimeSinceStartup;
+                float timeSpent = Time.realtimeSinceStartup;
                 makePuzzlesFromBigShip(galax, true, true, true);
                 galax++;
-                tt = Time.realtimeSinceStartup - tt;
+                timeSpent = Time.realtimeSinceStartup - timeSpent;
 
                 // Logged as an error so the timing shows in error-only logs; galax is already
                 // incremented, so the printed index is one higher than the one processed.
-                Debug.LogError("PuzzleGenerateIntro.manageDemo - time spent to count levels for galax" + galax + ": " + tt);
+                Debug.LogError("PuzzleGenerateIntro.manageDemo - time spent to count levels for galax" + galax + ": " + timeSpent);
 
                 yield return new WaitForEndOfFrame();
             } else {
@@ -227,7 +227,7 @@ public class PuzzleGenerateIntro : PuzzleGenerate {
 				fixTextureUV(trans.GetComponent<Renderer>().material);
 			}
 			
-			float allpha = UnityEngine.Random.Range(0.0f, 359.0f);
+			float alpha = UnityEngine.Random.Range(0.0f, 359.0f);
 			float beta = UnityEngine.Random.Range(0.0f, 6.28f);
             iTween.MoveFrom(
                 s,
@@ -243,7 +243,7 @@ public class PuzzleGenerateIntro : PuzzleGenerate {
             iTween.RotateFrom(
                 s,
                 iTween.Hash(
-                    "rotation", new Vector3(5, 5, allpha),
+                    "rotation", new Vector3(5, 5, alpha),
                     "time", time,
                     "easetype", iTween.EaseType.linear
                 )
