@@ -104,7 +104,7 @@ public class PuzzleGenerate : MonoBehaviour
         // For any of the first nine galaxies with no stored puzzle count, runs a counting-only cut
         // (no tiles built) so the count is known before a level is chosen. Each such pass reseeds
         // Random from listGoodSeeds.
-        for (int i = 0; i < 9; i++)
+        for (int i = 0; i < StateManager.maxNbGalaxys; i++)
         {
             if (StateManager.Instance.getTotalPlanetNumber(i) == 0)
             {
