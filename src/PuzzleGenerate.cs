@@ -960,7 +960,7 @@ public class PuzzleGenerate : MonoBehaviour
 
         int[] origin;
         List<GameObject> puzzle;
-        int nbshape = 1;
+        int indexPuzzle = 1;
 
         int maxTry = 1000;
 
@@ -973,9 +973,9 @@ public class PuzzleGenerate : MonoBehaviour
             origin = searchOrigin();
             if (origin != null)
             {
-                // nbshape is the puzzle index here, which only sets how many shapes the puzzle
+                // indexPuzzle is the puzzle index here, which only sets how many shapes the puzzle
                 // gets.
-                puzzle = createPuzzleFromShip(nbshape, origin, gameObject, isDemo, isForCounting);
+                puzzle = createPuzzleFromShip(indexPuzzle, origin, gameObject, isDemo, isForCounting);
                 foreach (GameObject go in puzzle)
                 {
                     if (go != null)
@@ -984,7 +984,7 @@ public class PuzzleGenerate : MonoBehaviour
                     }
                 }
                 puzzles.Add(puzzle);
-                nbshape += 1;
+                indexPuzzle += 1;
             }
             maxTry--;
         } while ((origin != null) && (maxTry > 0));
