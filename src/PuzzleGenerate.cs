@@ -1374,25 +1374,25 @@ public class PuzzleGenerate : MonoBehaviour
             this.createPuzzle(today);
             this.makePuzzle(size_x, size_y, false, (StateManager.Instance.mode == StateManager.PuzzleMode.word), true);
 
-            int[] origin2;
-            int nbshape2 = 1;
+            int[] origin;
+            int nbshape = 1;
             GameObject go;
             do
             {
-                origin2 = searchOrigin();
-                if (origin2 != null)
+                origin = searchOrigin();
+                if (origin != null)
                 {
                     // Shapes are grown from the first unassigned cell until none is left, so the
                     // whole grid is covered.
-                    go = createShape(nbshape2, origin2, this.gameObject, false, false);
+                    go = createShape(nbshape, origin, this.gameObject, false, false);
                     if (go != null)
                     {
                         shapes.Add(go);
-                        nbshape2 += 1;
+                        nbshape += 1;
                     }
                 }
 
-            } while (origin2 != null);
+            } while (origin != null);
 
             mergeSmallShapes();
         }
@@ -1440,23 +1440,23 @@ public class PuzzleGenerate : MonoBehaviour
             this.createPuzzle(StateManager.Instance.currentGalaxy, StateManager.Instance.currentLevel);
             this.makePuzzle(size_x, size_y, false, (StateManager.Instance.mode == StateManager.PuzzleMode.word), true);
 
-            int[] origin2;
-            int nbshape2 = 1;
+            int[] origin;
+            int nbshape = 1;
             GameObject go;
             do
             {
-                origin2 = searchOrigin();
-                if (origin2 != null)
+                origin = searchOrigin();
+                if (origin != null)
                 {
-                    go = createShape(nbshape2, origin2, this.gameObject, false, false);
+                    go = createShape(nbshape, origin, this.gameObject, false, false);
                     if (go != null)
                     {
                         shapes.Add(go);
-                        nbshape2 += 1;
+                        nbshape += 1;
                     }
                 }
 
-            } while (origin2 != null);
+            } while (origin != null);
 
             mergeSmallShapes();
         }
