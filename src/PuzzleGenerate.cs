@@ -1080,7 +1080,7 @@ public class PuzzleGenerate : MonoBehaviour
             }
             else
             {
-                float fromUpto360down = UnityEngine.Random.Range(-45f, 45f);
+                float startTilt = UnityEngine.Random.Range(-45f, 45f);
                 foreach (GameObject shape in puzzle)
                 {
                     if (shape != null)
@@ -1098,7 +1098,7 @@ public class PuzzleGenerate : MonoBehaviour
                         iTween.RotateFrom(
                         shape,
                         iTween.Hash(
-                        "rotation", new Vector3(0f, 0f, fromUpto360down),
+                        "rotation", new Vector3(0f, 0f, startTilt),
                         "time", time,
                         "easetype", iTween.EaseType.easeOutQuad
                         )
