@@ -2260,9 +2260,9 @@ public class PuzzleGenerate : MonoBehaviour
         int[,] grid = puzzleParams.grid;
         // exp(r / 0.45) with r in [0, 1] lies between 1 and about 9.2. That gives 3 to 11 cells
         // per shape, with small shapes much more likely.
-        float chanceOfTwo = UnityEngine.Mathf.Exp(UnityEngine.Random.Range(0f, 1f) / 0.45f);
+        float extraCubes = UnityEngine.Mathf.Exp(UnityEngine.Random.Range(0f, 1f) / 0.45f);
 
-        int nbCubes = Mathf.FloorToInt(2 + chanceOfTwo);
+        int nbCubes = Mathf.FloorToInt(2 + extraCubes);
 
         GameObject shape = null;
         shape = new GameObject("" + nbshape);
