@@ -495,8 +495,8 @@ public class PuzzleGenerate : MonoBehaviour
                             {
                                 thetile.transform.localScale = new Vector3(1f, 1f, 0.1f);
                                 thetile.GetComponent<BoxCollider>().isTrigger = false;
-                                Material[] mats2 = thetile.GetComponent<Renderer>().materials;
-                                thetile.GetComponent<Renderer>().materials = new Material[] { mats2[0] };
+                                Material[] mats = thetile.GetComponent<Renderer>().materials;
+                                thetile.GetComponent<Renderer>().materials = new Material[] { mats[0] };
                             }
                             statics.Add(mygameobject);
                         }
