@@ -2157,8 +2157,7 @@ public class PuzzleGenerate : MonoBehaviour
                     // Same grid mapping as elsewhere: column (int)(x + 0.5), row (int)(y + half).
                     // It indexes the letter generated for that cell.
                     int i = (int)(ch.x + 0.5f);
-                    Vector3 ch2 = child.localPosition;
-                    int j = (int)(ch2.y + half);
+                    int j = (int)(ch.y + half);
                     string letter = words[i, j].ToString().ToUpper();
 
                     GameObject go = Instantiate(letterPrefab) as GameObject;
@@ -2550,8 +2549,7 @@ public class PuzzleGenerate : MonoBehaviour
 
                             // Grid cell of this frame cube, used to store the letter in tileWords.
                             int i = (int)(ch.x + 0.5f);
-                            Vector3 ch2 = child.transform.localPosition;
-                            int j = (int)(ch2.y + half);
+                            int j = (int)(ch.y + half);
 
                             RaycastHit hit;
                             if (Physics.Raycast(center, new Vector3(0f, 0f, 1f), out hit, Mathf.Infinity, layerMask))
@@ -2592,8 +2590,7 @@ public class PuzzleGenerate : MonoBehaviour
                         Vector3 ch = zeChildShape.transform.localPosition;
 
                         int i = (int)(ch.x + 0.5f);
-                        Vector3 ch2 = zeChildShape.transform.localPosition;
-                        int j = (int)(ch2.y + half);
+                        int j = (int)(ch.y + half);
 
 
                         if (zeChildShape.tag == "tile")
