@@ -617,13 +617,13 @@ public class PuzzleGenerate : MonoBehaviour
         // screen.
         float remainPart = mainCamera.ScreenToViewportPoint(new Vector3(adjusterPixel,0,0)).x;
 
-        Vector3 v0 = mainCamera.ViewportToWorldPoint(new Vector3(
+        Vector3 topLeft = mainCamera.ViewportToWorldPoint(new Vector3(
         0f, 1f, mainCamera.nearClipPlane));
-        Vector3 v1 = mainCamera.ViewportToWorldPoint(new Vector3(
+        Vector3 bottomLeft = mainCamera.ViewportToWorldPoint(new Vector3(
             0f, 0f, mainCamera.nearClipPlane));
-        Vector3 v2 = mainCamera.ViewportToWorldPoint(new Vector3(
+        Vector3 topRight = mainCamera.ViewportToWorldPoint(new Vector3(
             1f - remainPart, 1f, mainCamera.nearClipPlane));
-        Vector3 v3 = mainCamera.ViewportToWorldPoint(new Vector3(
+        Vector3 bottomRight = mainCamera.ViewportToWorldPoint(new Vector3(
             1f - remainPart, 0f, mainCamera.nearClipPlane));
 
         float wallthickness = 10f;
@@ -636,7 +636,7 @@ public class PuzzleGenerate : MonoBehaviour
 
         wallLeft.transform.localScale = new Vector3(
         wallthickness,
-        (v1.y - v0.y),
+        (bottomLeft.y - topLeft.y),
         wallthickness);
 
         wallRight.transform.position = new Vector3(50f,
@@ -645,28 +645,28 @@ public class PuzzleGenerate : MonoBehaviour
 
         wallRight.transform.localScale = new Vector3(
         wallthickness,
-        (v3.y - v2.y),
+        (bottomRight.y - topRight.y),
         wallthickness);
 
         wallTop.transform.position = new Vector3(0f, 50f, 0f);
 
         // Top and bottom walls are twice the visible width, so they still cover the corners while
         // the side walls slide in.
-        wallTop.transform.localScale = new Vector3(2.0f * (v3.x - v0.x),
+        wallTop.transform.localScale = new Vector3(2.0f * (bottomRight.x - topLeft.x),
         wallthickness,
         wallthickness);
 
 
         wallBottom.transform.position = new Vector3(0f, -50f, 0f);
 
-        wallBottom.transform.localScale = new Vector3(2.0f * (v3.x - v0.x),
+        wallBottom.transform.localScale = new Vector3(2.0f * (bottomRight.x - topLeft.x),
         wallthickness,
         wallthickness);
 
         iTween.MoveTo(
         wallLeft,
         iTween.Hash("position", new Vector3(
-            v0.x - wallthickness / 2f,
+            topLeft.x - wallthickness / 2f,
             0f,
             0f),
         "time", 10f)
@@ -674,7 +674,7 @@ public class PuzzleGenerate : MonoBehaviour
         iTween.MoveTo(
         wallRight,
         iTween.Hash("position", new Vector3(
-            v2.x + wallthickness / 2f,
+            topRight.x + wallthickness / 2f,
             0f,
             0f),
         "time", 10f)
@@ -683,7 +683,7 @@ public class PuzzleGenerate : MonoBehaviour
         wallTop,
         iTween.Hash("position", new Vector3(
             0f,
-            v2.y + wallthickness / 2f - 0.45f,
+            topRight.y + wallthickness / 2f - 0.45f,
             0f),
         "time", 10f)
         );
@@ -691,7 +691,7 @@ public class PuzzleGenerate : MonoBehaviour
         wallBottom,
         iTween.Hash("position", new Vector3(
             0f,
-            v3.y - wallthickness / 2f - 0.45f,
+            bottomRight.y - wallthickness / 2f - 0.45f,
             0f),
         "time", 10f)
         );
