@@ -126,8 +126,7 @@ public class PuzzleGenerate : MonoBehaviour
     {
         // Local origin that shape parents are moved to, so tiles at local (i - 0.5, j - half) line
         // up with the frame cells.
-        Vector3 defaultPos = new Vector3(-0.5f * size_x + 0.5f, 0f, -1f);
-        return defaultPos;
+        return new Vector3(-0.5f * size_x + 0.5f, 0f, -1f);
     }
 
     public int countTotalShapes()
