@@ -2341,7 +2341,7 @@ public class PuzzleGenerate : MonoBehaviour
     protected int[] searchOriginFromShip(int[,] oldGrid)
     {
         int[,] grid = puzzleParams.grid;
-        List<int[]> list = new List<int[]>();
+        List<int[]> candidates = new List<int[]>();
         for (int i = 1; i < size_x - 1; i++)
         {
             for (int j = 1; j < size_y - 1; j++)
@@ -2353,35 +2353,35 @@ public class PuzzleGenerate : MonoBehaviour
                         int[] origin = new int[2];
                         origin[0] = i + 1;
                         origin[1] = j;
-                        list.Add(origin);
+                        candidates.Add(origin);
                     }
                     if (grid[i - 1, j] == 0)
                     {
                         int[] origin = new int[2];
                         origin[0] = i - 1;
                         origin[1] = j;
-                        list.Add(origin);
+                        candidates.Add(origin);
                     }
                     if (grid[i, j - 1] == 0)
                     {
                         int[] origin = new int[2];
                         origin[0] = i;
                         origin[1] = j - 1;
-                        list.Add(origin);
+                        candidates.Add(origin);
                     }
                     if (grid[i, j + 1] == 0)
                     {
                         int[] origin = new int[2];
                         origin[0] = i;
                         origin[1] = j + 1;
-                        list.Add(origin);
+                        candidates.Add(origin);
                     }
                 }
             }
         }
-        if (list.Count > 0)
+        if (candidates.Count > 0)
         {
-            return list[UnityEngine.Random.Range(0, list.Count)];
+            return candidates[UnityEngine.Random.Range(0, candidates.Count)];
         }
         return null;
     }
@@ -2392,7 +2392,7 @@ public class PuzzleGenerate : MonoBehaviour
     /// </summary>
     protected List<GameObject> createPuzzleFromShip(int indexPuzzle, int[] origin, GameObject gameobject, bool isDemo, bool isForCounting)
     {
-        List<GameObject> list = new List<GameObject>();
+        List<GameObject> puzzle = new List<GameObject>();
         int nbshapesInsideOnePuzzle;
         if (indexPuzzle < 5)
         {
@@ -2419,14 +2419,14 @@ public class PuzzleGenerate : MonoBehaviour
                 if (go != null)
                 {
                     nbshape += 1;
-                    list.Add(go);
+                    puzzle.Add(go);
                 }
             }
             origin = searchOriginFromShip(oldGrid);
             nbshapesInsideOnePuzzle -= 1;
         }
         while (origin != null && nbshapesInsideOnePuzzle > 0);
-        return list;
+        return puzzle;
     }
 
     /// <summary>
