@@ -104,7 +104,7 @@ public class PuzzleGenerate : MonoBehaviour
         // For any of the first nine galaxies with no stored puzzle count, runs a counting-only cut
         // (no tiles built) so the count is known before a level is chosen. Each such pass reseeds
         // Random from listGoodSeeds.
-        for (int i = 0; i < 9; i++)
+        for (int i = 0; i < StateManager.maxNbGalaxys; i++)
         {
             if (StateManager.Instance.getTotalPlanetNumber(i) == 0)
             {
@@ -126,8 +126,7 @@ public class PuzzleGenerate : MonoBehaviour
     {
         // Local origin that shape parents are moved to, so tiles at local (i - 0.5, j - half) line
         // up with the frame cells.
-        Vector3 defaultPos = new Vector3(-0.5f * size_x + 0.5f, 0f, -1f);
-        return defaultPos;
+        return new Vector3(-0.5f * size_x + 0.5f, 0f, -1f);
     }
 
     public int countTotalShapes()
@@ -495,8 +494,8 @@ public class PuzzleGenerate : MonoBehaviour
                             {
                                 thetile.transform.localScale = new Vector3(1f, 1f, 0.1f);
                                 thetile.GetComponent<BoxCollider>().isTrigger = false;
-                                Material[] mats2 = thetile.GetComponent<Renderer>().materials;
-                                thetile.GetComponent<Renderer>().materials = new Material[] { mats2[0] };
+                                Material[] mats = thetile.GetComponent<Renderer>().materials;
+                                thetile.GetComponent<Renderer>().materials = new Material[] { mats[0] };
                             }
                             statics.Add(mygameobject);
                         }
@@ -617,13 +616,13 @@ public class PuzzleGenerate : MonoBehaviour
         // screen.
         float remainPart = mainCamera.ScreenToViewportPoint(new Vector3(adjusterPixel,0,0)).x;
 
-        Vector3 v0 = mainCamera.ViewportToWorldPoint(new Vector3(
+        Vector3 topLeft = mainCamera.ViewportToWorldPoint(new Vector3(
         0f, 1f, mainCamera.nearClipPlane));
-        Vector3 v1 = mainCamera.ViewportToWorldPoint(new Vector3(
+        Vector3 bottomLeft = mainCamera.ViewportToWorldPoint(new Vector3(
             0f, 0f, mainCamera.nearClipPlane));
-        Vector3 v2 = mainCamera.ViewportToWorldPoint(new Vector3(
+        Vector3 topRight = mainCamera.ViewportToWorldPoint(new Vector3(
             1f - remainPart, 1f, mainCamera.nearClipPlane));
-        Vector3 v3 = mainCamera.ViewportToWorldPoint(new Vector3(
+        Vector3 bottomRight = mainCamera.ViewportToWorldPoint(new Vector3(
             1f - remainPart, 0f, mainCamera.nearClipPlane));
 
         float wallthickness = 10f;
@@ -636,7 +635,7 @@ public class PuzzleGenerate : MonoBehaviour
 
         wallLeft.transform.localScale = new Vector3(
         wallthickness,
-        (v1.y - v0.y),
+        (bottomLeft.y - topLeft.y),
         wallthickness);
 
         wallRight.transform.position = new Vector3(50f,
@@ -645,28 +644,28 @@ public class PuzzleGenerate : MonoBehaviour
 
         wallRight.transform.localScale = new Vector3(
         wallthickness,
-        (v3.y - v2.y),
+        (bottomRight.y - topRight.y),
         wallthickness);
 
         wallTop.transform.position = new Vector3(0f, 50f, 0f);
 
         // Top and bottom walls are twice the visible width, so they still cover the corners while
         // the side walls slide in.
-        wallTop.transform.localScale = new Vector3(2.0f * (v3.x - v0.x),
+        wallTop.transform.localScale = new Vector3(2.0f * (bottomRight.x - topLeft.x),
         wallthickness,
         wallthickness);
 
 
         wallBottom.transform.position = new Vector3(0f, -50f, 0f);
 
-        wallBottom.transform.localScale = new Vector3(2.0f * (v3.x - v0.x),
+        wallBottom.transform.localScale = new Vector3(2.0f * (bottomRight.x - topLeft.x),
         wallthickness,
         wallthickness);
 
         iTween.MoveTo(
         wallLeft,
         iTween.Hash("position", new Vector3(
-            v0.x - wallthickness / 2f,
+            topLeft.x - wallthickness / 2f,
             0f,
             0f),
         "time", 10f)
@@ -674,7 +673,7 @@ public class PuzzleGenerate : MonoBehaviour
         iTween.MoveTo(
         wallRight,
         iTween.Hash("position", new Vector3(
-            v2.x + wallthickness / 2f,
+            topRight.x + wallthickness / 2f,
             0f,
             0f),
         "time", 10f)
@@ -683,7 +682,7 @@ public class PuzzleGenerate : MonoBehaviour
         wallTop,
         iTween.Hash("position", new Vector3(
             0f,
-            v2.y + wallthickness / 2f - 0.45f,
+            topRight.y + wallthickness / 2f - 0.45f,
             0f),
         "time", 10f)
         );
@@ -691,7 +690,7 @@ public class PuzzleGenerate : MonoBehaviour
         wallBottom,
         iTween.Hash("position", new Vector3(
             0f,
-            v3.y - wallthickness / 2f - 0.45f,
+            bottomRight.y - wallthickness / 2f - 0.45f,
             0f),
         "time", 10f)
         );
@@ -960,7 +959,7 @@ public class PuzzleGenerate : MonoBehaviour
 
         int[] origin;
         List<GameObject> puzzle;
-        int nbshape = 1;
+        int indexPuzzle = 1;
 
         int maxTry = 1000;
 
@@ -973,9 +972,9 @@ public class PuzzleGenerate : MonoBehaviour
             origin = searchOrigin();
             if (origin != null)
             {
-                // nbshape is the puzzle index here, which only sets how many shapes the puzzle
+                // indexPuzzle is the puzzle index here, which only sets how many shapes the puzzle
                 // gets.
-                puzzle = createPuzzleFromShip(nbshape, origin, gameObject, isDemo, isForCounting);
+                puzzle = createPuzzleFromShip(indexPuzzle, origin, gameObject, isDemo, isForCounting);
                 foreach (GameObject go in puzzle)
                 {
                     if (go != null)
@@ -984,7 +983,7 @@ public class PuzzleGenerate : MonoBehaviour
                     }
                 }
                 puzzles.Add(puzzle);
-                nbshape += 1;
+                indexPuzzle += 1;
             }
             maxTry--;
         } while ((origin != null) && (maxTry > 0));
@@ -1080,7 +1079,7 @@ public class PuzzleGenerate : MonoBehaviour
             }
             else
             {
-                float fromUpto360down = UnityEngine.Random.Range(-45f, 45f);
+                float startTilt = UnityEngine.Random.Range(-45f, 45f);
                 foreach (GameObject shape in puzzle)
                 {
                     if (shape != null)
@@ -1098,7 +1097,7 @@ public class PuzzleGenerate : MonoBehaviour
                         iTween.RotateFrom(
                         shape,
                         iTween.Hash(
-                        "rotation", new Vector3(0f, 0f, fromUpto360down),
+                        "rotation", new Vector3(0f, 0f, startTilt),
                         "time", time,
                         "easetype", iTween.EaseType.easeOutQuad
                         )
@@ -1374,25 +1373,25 @@ public class PuzzleGenerate : MonoBehaviour
             this.createPuzzle(today);
             this.makePuzzle(size_x, size_y, false, (StateManager.Instance.mode == StateManager.PuzzleMode.word), true);
 
-            int[] origin2;
-            int nbshape2 = 1;
+            int[] origin;
+            int nbshape = 1;
             GameObject go;
             do
             {
-                origin2 = searchOrigin();
-                if (origin2 != null)
+                origin = searchOrigin();
+                if (origin != null)
                 {
                     // Shapes are grown from the first unassigned cell until none is left, so the
                     // whole grid is covered.
-                    go = createShape(nbshape2, origin2, this.gameObject, false, false);
+                    go = createShape(nbshape, origin, this.gameObject, false, false);
                     if (go != null)
                     {
                         shapes.Add(go);
-                        nbshape2 += 1;
+                        nbshape += 1;
                     }
                 }
 
-            } while (origin2 != null);
+            } while (origin != null);
 
             mergeSmallShapes();
         }
@@ -1440,23 +1439,23 @@ public class PuzzleGenerate : MonoBehaviour
             this.createPuzzle(StateManager.Instance.currentGalaxy, StateManager.Instance.currentLevel);
             this.makePuzzle(size_x, size_y, false, (StateManager.Instance.mode == StateManager.PuzzleMode.word), true);
 
-            int[] origin2;
-            int nbshape2 = 1;
+            int[] origin;
+            int nbshape = 1;
             GameObject go;
             do
             {
-                origin2 = searchOrigin();
-                if (origin2 != null)
+                origin = searchOrigin();
+                if (origin != null)
                 {
-                    go = createShape(nbshape2, origin2, this.gameObject, false, false);
+                    go = createShape(nbshape, origin, this.gameObject, false, false);
                     if (go != null)
                     {
                         shapes.Add(go);
-                        nbshape2 += 1;
+                        nbshape += 1;
                     }
                 }
 
-            } while (origin2 != null);
+            } while (origin != null);
 
             mergeSmallShapes();
         }
@@ -2157,8 +2156,7 @@ public class PuzzleGenerate : MonoBehaviour
                     // Same grid mapping as elsewhere: column (int)(x + 0.5), row (int)(y + half).
                     // It indexes the letter generated for that cell.
                     int i = (int)(ch.x + 0.5f);
-                    Vector3 ch2 = child.localPosition;
-                    int j = (int)(ch2.y + half);
+                    int j = (int)(ch.y + half);
                     string letter = words[i, j].ToString().ToUpper();
 
                     GameObject go = Instantiate(letterPrefab) as GameObject;
@@ -2260,9 +2258,9 @@ public class PuzzleGenerate : MonoBehaviour
         int[,] grid = puzzleParams.grid;
         // exp(r / 0.45) with r in [0, 1] lies between 1 and about 9.2. That gives 3 to 11 cells
         // per shape, with small shapes much more likely.
-        float chanceOfTwo = UnityEngine.Mathf.Exp(UnityEngine.Random.Range(0f, 1f) / 0.45f);
+        float extraCubes = UnityEngine.Mathf.Exp(UnityEngine.Random.Range(0f, 1f) / 0.45f);
 
-        int nbCubes = Mathf.FloorToInt(2 + chanceOfTwo);
+        int nbCubes = Mathf.FloorToInt(2 + extraCubes);
 
         GameObject shape = null;
         shape = new GameObject("" + nbshape);
@@ -2343,7 +2341,7 @@ public class PuzzleGenerate : MonoBehaviour
     protected int[] searchOriginFromShip(int[,] oldGrid)
     {
         int[,] grid = puzzleParams.grid;
-        List<int[]> list = new List<int[]>();
+        List<int[]> candidates = new List<int[]>();
         for (int i = 1; i < size_x - 1; i++)
         {
             for (int j = 1; j < size_y - 1; j++)
@@ -2355,35 +2353,35 @@ public class PuzzleGenerate : MonoBehaviour
                         int[] origin = new int[2];
                         origin[0] = i + 1;
                         origin[1] = j;
-                        list.Add(origin);
+                        candidates.Add(origin);
                     }
                     if (grid[i - 1, j] == 0)
                     {
                         int[] origin = new int[2];
                         origin[0] = i - 1;
                         origin[1] = j;
-                        list.Add(origin);
+                        candidates.Add(origin);
                     }
                     if (grid[i, j - 1] == 0)
                     {
                         int[] origin = new int[2];
                         origin[0] = i;
                         origin[1] = j - 1;
-                        list.Add(origin);
+                        candidates.Add(origin);
                     }
                     if (grid[i, j + 1] == 0)
                     {
                         int[] origin = new int[2];
                         origin[0] = i;
                         origin[1] = j + 1;
-                        list.Add(origin);
+                        candidates.Add(origin);
                     }
                 }
             }
         }
-        if (list.Count > 0)
+        if (candidates.Count > 0)
         {
-            return list[UnityEngine.Random.Range(0, list.Count)];
+            return candidates[UnityEngine.Random.Range(0, candidates.Count)];
         }
         return null;
     }
@@ -2394,7 +2392,7 @@ public class PuzzleGenerate : MonoBehaviour
     /// </summary>
     protected List<GameObject> createPuzzleFromShip(int indexPuzzle, int[] origin, GameObject gameobject, bool isDemo, bool isForCounting)
     {
-        List<GameObject> list = new List<GameObject>();
+        List<GameObject> puzzle = new List<GameObject>();
         int nbshapesInsideOnePuzzle;
         if (indexPuzzle < 5)
         {
@@ -2421,14 +2419,14 @@ public class PuzzleGenerate : MonoBehaviour
                 if (go != null)
                 {
                     nbshape += 1;
-                    list.Add(go);
+                    puzzle.Add(go);
                 }
             }
             origin = searchOriginFromShip(oldGrid);
             nbshapesInsideOnePuzzle -= 1;
         }
         while (origin != null && nbshapesInsideOnePuzzle > 0);
-        return list;
+        return puzzle;
     }
 
     /// <summary>
@@ -2550,8 +2548,7 @@ public class PuzzleGenerate : MonoBehaviour
 
                             // Grid cell of this frame cube, used to store the letter in tileWords.
                             int i = (int)(ch.x + 0.5f);
-                            Vector3 ch2 = child.transform.localPosition;
-                            int j = (int)(ch2.y + half);
+                            int j = (int)(ch.y + half);
 
                             RaycastHit hit;
                             if (Physics.Raycast(center, new Vector3(0f, 0f, 1f), out hit, Mathf.Infinity, layerMask))
@@ -2592,8 +2589,7 @@ public class PuzzleGenerate : MonoBehaviour
                         Vector3 ch = zeChildShape.transform.localPosition;
 
                         int i = (int)(ch.x + 0.5f);
-                        Vector3 ch2 = zeChildShape.transform.localPosition;
-                        int j = (int)(ch2.y + half);
+                        int j = (int)(ch.y + half);
 
 
                         if (zeChildShape.tag == "tile")
