@@ -254,8 +254,8 @@ public class PuzzleManagerSystem : MonoBehaviour {
 
 		// A total of 60 or more is only logged; the arrays are still sized to nb and building
 		// continues.
-		if (nb>=60) {
-			Debug.LogError("Number of puzzles in the big ship is larger than maxNbLevels "+nb+" >= "+60);
+		if (nb>=StateManager.maxNbLevels) {
+			Debug.LogError("Number of puzzles in the big ship is larger than maxNbLevels "+nb+" >= "+StateManager.maxNbLevels);
 		}	
 		allPositions = new Vector3[nb];
 
