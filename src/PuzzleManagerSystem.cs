@@ -345,8 +345,8 @@ public class PuzzleManagerSystem : MonoBehaviour {
 		// grows planets to this value, and selectPlanet restores it after a selected planet was
 		// enlarged.
 		planetScales[i] = UnityEngine.Random.Range(6.0f,9.0f) * Vector3.one;
-		TapSelect tap = newPlanet.GetComponent<TapSelect>();
-		tap.manager = this;
+		TapSelect tapPlanet = newPlanet.GetComponent<TapSelect>();
+		tapPlanet.manager = this;
 		
 		GameObject newButton = Instantiate(prefabButtonPlanet) as GameObject;
 		newButton.transform.parent = panelSystem.transform;
@@ -599,13 +599,13 @@ public class PuzzleManagerSystem : MonoBehaviour {
 
 	}
 
-	public void loadlevel(GameObject planet,int nb) {
+	public void loadlevel(GameObject planet,int level) {
 		int topLevelCleared = StateManager.Instance.getTopLevelCleared();
 		
 		// Only planets up to the highest cleared level can be opened; state is saved before the
 		// zoom so the game scene reads the chosen level and materials.
-		if (nb <= topLevelCleared) {
-			StateManager.Instance.currentLevel=nb;
+		if (level <= topLevelCleared) {
+			StateManager.Instance.currentLevel=level;
 			StateManager.Instance.resetAll();
 			StateManager.Instance.isPlaying=true;
 			StateManager.Instance.planetMaterials=planetsMats;
@@ -660,17 +660,17 @@ public class PuzzleManagerSystem : MonoBehaviour {
 			btnPlay.transform.localScale = Vector3.one;
 		}
 
-		UISprite ss = btnPlay.GetComponent<UISprite>();
-		if (ss!=null) ss.spriteName= spriteName;
+		UISprite playSprite = btnPlay.GetComponent<UISprite>();
+		if (playSprite!=null) playSprite.spriteName= spriteName;
 		
-		UIFollowTarget tbn = btnPlay.GetComponent<UIFollowTarget>();
-		if (tbn!=null) {
-			tbn.uiCamera= uiCamera;
-			tbn.gameCamera = mainCamera;
+		UIFollowTarget followTarget = btnPlay.GetComponent<UIFollowTarget>();
+		if (followTarget!=null) {
+			followTarget.uiCamera= uiCamera;
+			followTarget.gameCamera = mainCamera;
 			
-			tbn.target = planetT;
-			tbn.disableIfInvisible=false;
-			tbn.enabled=true;
+			followTarget.target = planetT;
+			followTarget.disableIfInvisible=false;
+			followTarget.enabled=true;
 			
 		}
 	}
@@ -742,7 +742,7 @@ public class PuzzleManagerSystem : MonoBehaviour {
 	public void selectPlanetAt(Vector3 camPos) {
 
 		if (planetsParent.transform.childCount==0) return;
-		GameObject min = null;
+		GameObject nearest = null;
 		// Depth is dropped so only the x/y distance on the plane of the planets counts.
 		camPos = new Vector3(camPos.x, camPos.y, 0.0f);
 		float distMin=System.Single.MaxValue;
@@ -752,12 +752,12 @@ public class PuzzleManagerSystem : MonoBehaviour {
 			Vector3 v = pl.transform.position;
 			float dist = Vector3.Distance(v,camPos);
 			if (dist<distMin) {
-				min = pl;
+				nearest = pl;
 				distMin=dist;
 			}
 		}
 
-		selectPlanet(min);
+		selectPlanet(nearest);
 	}
 				
 	/// <summary>
