@@ -749,8 +749,7 @@ public class PuzzleManagerSystem : MonoBehaviour {
 	
 		foreach (Transform tr in planetsParent.transform) {
 			GameObject pl = tr.gameObject;
-			Vector3 v = pl.transform.position;
-			float dist = Vector3.Distance(v,camPos);
+			float dist = Vector3.Distance(pl.transform.position,camPos);
 			if (dist<distMin) {
 				nearest = pl;
 				distMin=dist;
