@@ -164,7 +164,7 @@ public class PuzzleGameOver : MonoBehaviour
 		// Index into a flat per-galaxy star table with 60 slots per galaxy, so level 4 of galaxy 2
 		// reads slot 124. It is read before the 3-second wait and before doSuccess so a zero still
 		// means this level had never been cleared; it is not used further in this method.
-		bool isFirstTimeGoSoFar =  0 == StateManager.Instance.stars[StateManager.Instance.currentLevel + 60 * StateManager.Instance.currentGalaxy];
+		bool isFirstTimeGoSoFar =  0 == StateManager.Instance.stars[StateManager.Instance.currentLevel + StateManager.maxNbLevels * StateManager.Instance.currentGalaxy];
 		int currLevel = StateManager.Instance.currentLevel+1;
 		yield return new WaitForSeconds(3);
         showCongratsMessage(false);
