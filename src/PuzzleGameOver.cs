@@ -383,9 +383,7 @@ public class PuzzleGameOver : MonoBehaviour
 		yield return new WaitForSeconds(4);
 		// The extra items offer appears only when showAd returns true, four seconds after the
 		// results.
-		bool isShowAd = false;
-		isShowAd = MonetizationManager.showAd();
-		if (isShowAd)
+		if (MonetizationManager.showAd())
 			manager.buyMoreItems();
     }
 
