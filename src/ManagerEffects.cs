@@ -22,7 +22,7 @@ public class ManagerEffects : MonoBehaviour
         puzzleManager = this.GetComponent<PuzzleManager>();
     }
 
-    public void showTimeOut(UILabel labelGameOverTime, UILabel labelGameOverMove, UILabel labelGameOverTitle, GameObject spriteStar1, GameObject spriteStar2, GameObject spriteStar3, string star_Texture, string empty_Texture)
+    public void showTimeOut(UILabel labelGameOverTime, UILabel labelExtraReward, UILabel labelGameOverTitle, GameObject spriteStar1, GameObject spriteStar2, GameObject spriteStar3, string star_Texture, string empty_Texture)
     {
         isExited = false;
         puzzleManager.Activate(spriteStar1, false);
@@ -30,7 +30,7 @@ public class ManagerEffects : MonoBehaviour
         puzzleManager.Activate(spriteStar3, false);
 
         TweenPosition twFocusIn = labelGameOverTime.GetComponent<TweenPosition>();
-        TweenPosition twFocusIn2 = labelGameOverMove.GetComponent<TweenPosition>();
+        TweenPosition twFocusIn2 = labelExtraReward.GetComponent<TweenPosition>();
         TweenPosition twFocusIn3 = labelGameOverTitle.GetComponent<TweenPosition>();
 
         twFocusIn.ResetToBeginning();
@@ -47,7 +47,7 @@ public class ManagerEffects : MonoBehaviour
         StartCoroutine(ShowStarDisabled(1.2f, spriteStar3, empty_Texture));
     }
 
-    public void showGameOver(UILabel labelStar, UILabel labelGameOverTime, UILabel labelGameOverMove, UILabel labelGameOverTitle, UILabel labelStarTitle, GameObject spriteStar1, GameObject spriteStar2, GameObject spriteStar3, int num_star, int new_stars, string star_Texture, string empty_Texture)
+    public void showGameOver(UILabel labelStar, UILabel labelGameOverTime, UILabel labelExtraReward, UILabel labelGameOverTitle, UILabel labelStarTitle, GameObject spriteStar1, GameObject spriteStar2, GameObject spriteStar3, int num_star, int new_stars, string star_Texture, string empty_Texture)
     {
         isExited = false;
         puzzleManager.Activate(spriteStar1, false);
@@ -55,7 +55,7 @@ public class ManagerEffects : MonoBehaviour
         puzzleManager.Activate(spriteStar3, false);
 
         TweenPosition twFocusIn = labelGameOverTime.GetComponent<TweenPosition>();
-        TweenPosition twFocusIn2 = labelGameOverMove.GetComponent<TweenPosition>();
+        TweenPosition twFocusIn2 = labelExtraReward.GetComponent<TweenPosition>();
         TweenPosition twFocusIn3 = labelGameOverTitle.GetComponent<TweenPosition>();
         TweenPosition twFocusIn4 = labelStarTitle.gameObject.GetComponent<TweenPosition>();
         TweenPosition twFocusIn5 = labelStar.gameObject.GetComponent<TweenPosition>();
@@ -379,7 +379,7 @@ public class ManagerEffects : MonoBehaviour
 
     public static void AddGlow(PuzzleManager puzzleManager, List<GameObject> shapes)
     {
-        PuzzleGenerate puzzGenerateLevelSelect = puzzleManager.puzzGenerator;
+        PuzzleGenerate puzzGenerator = puzzleManager.puzzGenerator;
         Vector3 position = new Vector3(0, 0, -0.1f);
         Color white = new Color(1, 1, 1, 1);
         Color invisible = new Color(0.5f, 0.5f, 0.5f, 0);
@@ -399,7 +399,7 @@ public class ManagerEffects : MonoBehaviour
                     }
                     else
                     {
-                        GameObject glow = (GameObject)Instantiate(puzzGenerateLevelSelect.glowPrefab, t_static.position + position, t_static.rotation);
+                        GameObject glow = (GameObject)Instantiate(puzzGenerator.glowPrefab, t_static.position + position, t_static.rotation);
                         glow.transform.parent = t_static;
                         // Slightly larger than the piece so the glow shows around its edge.
                         glow.transform.localScale = 1.1f * Vector3.one;
