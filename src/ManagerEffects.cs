@@ -273,10 +273,10 @@ public class ManagerEffects : MonoBehaviour
         puzzleManager.Activate(spriteStar, true);
         tps[0].enabled = false;
         tps[1].enabled = false;
-        ParticleSystem pa = spriteStar.GetComponentInChildren<ParticleSystem>();
-        if (pa != null)
+        ParticleSystem particles = spriteStar.GetComponentInChildren<ParticleSystem>();
+        if (particles != null)
         {
-            pa.Play();
+            particles.Play();
         }
         SoundManager.PlaySoundFX(puzzleManager.spark, 1);
         // The second sound waits one frame so the two effects are not started in the same frame.
@@ -312,10 +312,10 @@ public class ManagerEffects : MonoBehaviour
         puzzleManager.Activate(spriteStar, true);
         tps[0].enabled = false;
         tps[1].enabled = false;
-        ParticleSystem pa = spriteStar.GetComponentInChildren<ParticleSystem>();
-        if (pa != null)
+        ParticleSystem particles = spriteStar.GetComponentInChildren<ParticleSystem>();
+        if (particles != null)
         {
-            pa.Play();
+            particles.Play();
         }
         SoundManager.PlaySoundFX(puzzleManager.spark, 1);
         yield return new WaitForEndOfFrame();
