@@ -141,18 +141,18 @@ public class PuzzleManagerLevelSelect : MonoBehaviour
 	/// </summary>
 	private void setGalaxiesButtons(bool iswords) {
 		for(int i = 0; i < galaxiesButton.Length; i++) {
-			UITexture txt = galaxiesButton[i].GetComponent<UITexture>();
+			UITexture texture = galaxiesButton[i].GetComponent<UITexture>();
 			UILabel lbl = galaxiesButton[i].transform.GetChild(1).gameObject.GetComponent<UILabel>();
-			int n = i + 1; // for galaxies
+			int galaxyNumber = i + 1; // for galaxies
 			// Word textures are read in reverse order: button 0 uses texture 8 and button 8 uses
 			// texture 0, so up to nine buttons map onto galaxy_buttons[0..8].
-			int n2 = 9 - i -1; // for sprites
+			int reversedIndex = 9 - i -1; // for sprites
 			if(iswords) {
-				txt.mainTexture = galaxy_buttons[n2];
-				lbl.text = string.Empty + n + "b";
+				texture.mainTexture = galaxy_buttons[reversedIndex];
+				lbl.text = string.Empty + galaxyNumber + "b";
 			} else {
-				txt.mainTexture = galaxy_buttons[i];
-				lbl.text = string.Empty + n;
+				texture.mainTexture = galaxy_buttons[i];
+				lbl.text = string.Empty + galaxyNumber;
 			}
 		}
 	}
@@ -249,14 +249,14 @@ public class PuzzleManagerLevelSelect : MonoBehaviour
 		// update display interface values
 		but_lbl.color = Color.white;
 		but_cat.color = Color.white;
-		int n = i + 1; // for galaxies
-		int n2 = 9 - i - 1; // for sprites
+		int galaxyNumber = i + 1; // for galaxies
+		int reversedIndex = 9 - i - 1; // for sprites
 		if(iswords) {
 			but_lbl.text = StateManager.Instance.galaxyNamesB[i];
-			but_cat.text = string.Empty + n + "b";
+			but_cat.text = string.Empty + galaxyNumber + "b";
 		} else {
 			but_lbl.text = StateManager.Instance.galaxyNames[i];
-			but_cat.text = string.Empty + n;
+			but_cat.text = string.Empty + galaxyNumber;
 		}
 	}
 	
