@@ -146,7 +146,7 @@ public class PuzzleManagerLevelSelect : MonoBehaviour
 			int galaxyNumber = i + 1; // for galaxies
 			// Word textures are read in reverse order: button 0 uses texture 8 and button 8 uses
 			// texture 0, so up to nine buttons map onto galaxy_buttons[0..8].
-			int reversedIndex = 9 - i -1; // for sprites
+			int reversedIndex = StateManager.maxNbGalaxys - i -1; // for sprites
 			if(iswords) {
 				texture.mainTexture = galaxy_buttons[reversedIndex];
 				lbl.text = string.Empty + galaxyNumber + "b";
@@ -250,7 +250,7 @@ public class PuzzleManagerLevelSelect : MonoBehaviour
 		but_lbl.color = Color.white;
 		but_cat.color = Color.white;
 		int galaxyNumber = i + 1; // for galaxies
-		int reversedIndex = 9 - i - 1; // for sprites
+		int reversedIndex = StateManager.maxNbGalaxys - i - 1; // for sprites
 		if(iswords) {
 			but_lbl.text = StateManager.Instance.galaxyNamesB[i];
 			but_cat.text = string.Empty + galaxyNumber + "b";
@@ -269,7 +269,7 @@ public class PuzzleManagerLevelSelect : MonoBehaviour
 		// cleanup galaxy buttons
 		EnableGalaxy ( 0 );
 		int _lockedStart = 0;
-		for ( int i = 1; i < 9; i += 1) {
+		for ( int i = 1; i < StateManager.maxNbGalaxys; i += 1) {
 			
 			if ( !StateManager.Instance.isGalaxyUnlocked ( i + 1 ) ) {
 				DisableGalaxy ( i );
