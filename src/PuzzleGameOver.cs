@@ -383,7 +383,9 @@ public class PuzzleGameOver : MonoBehaviour
 		yield return new WaitForSeconds(4);
 		// The extra items offer appears only when showAd returns true, four seconds after the
 		// results.
-		if (MonetizationManager.showAd())
+		bool isShowAd = false;
+		isShowAd = MonetizationManager.showAd();
+		if (isShowAd)
 			manager.buyMoreItems();
     }
 
