@@ -430,16 +430,16 @@ public class StateManager
             lvl = maxNbLevels - 1;
         }
 
-        int cgal = currentGalaxy;
+        int galaxySlot = currentGalaxy;
         if (mode == PuzzleMode.word)
         {
-            cgal = cgal + 9;
+            galaxySlot = galaxySlot + 9;
         }
         // topLevelCleared is not allocated here. loadState() must run first. The count only ever
         // rises.
-        if (topLevelCleared[cgal] <= lvl)
+        if (topLevelCleared[galaxySlot] <= lvl)
         {
-            topLevelCleared[cgal] = lvl;
+            topLevelCleared[galaxySlot] = lvl;
         }
 
         timeSpent += timePlayed;
