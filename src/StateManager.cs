@@ -326,7 +326,7 @@ public class StateManager
 
         // Word-mode galaxies sit 9 slots after the spatial ones.
         if (mode == PuzzleMode.word)
-            galaxy += 9;
+            galaxy += maxNbGalaxys;
 
         return topLevelCleared[galaxy];
     }
@@ -433,7 +433,7 @@ public class StateManager
         int galaxySlot = currentGalaxy;
         if (mode == PuzzleMode.word)
         {
-            galaxySlot = galaxySlot + 9;
+            galaxySlot = galaxySlot + maxNbGalaxys;
         }
         // topLevelCleared is not allocated here. loadState() must run first. The count only ever
         // rises.
