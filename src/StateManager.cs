@@ -511,10 +511,10 @@ public class StateManager
     {
 
         float rankSteps = calculateRankSteps(puzzlesCleared, totalNumberLevels);
-        float normalizedRank = calculateRankStepsConst(puzzlesCleared, totalNumberLevels);
+        float constRankSteps = calculateRankStepsConst(puzzlesCleared, totalNumberLevels);
 
         float fn = 1.0f + puzzlesCleared / rankSteps;
-        float fn1 = 1.0f + puzzlesCleared / normalizedRank;
+        float fn1 = 1.0f + puzzlesCleared / constRankSteps;
 
 
         // The extra (fn1 - fn) term pushes the rank above the linear one. Clamping holds it at 17
@@ -552,8 +552,8 @@ public class StateManager
         // Linear scan that calls calculateRank once per remaining level.
         for (int i = puzzlesCleared + 1; i < totalNumberLevels; i++)
         {
-            int c = calculateRank(i, totalNumberLevels);
-            if (c > currentRank)
+            int rank = calculateRank(i, totalNumberLevels);
+            if (rank > currentRank)
             {
                 return i - puzzlesCleared;
             }
@@ -584,8 +584,8 @@ public class StateManager
         }
 
         int rank = calculateRank(puzzlesCleared, totalNumberLevels);
-        int completeness = calculateHowMuchLeftToNextRank(puzzlesCleared, totalNumberLevels, rank);
-        if (completeness == 0)
+        int howMuchLeft = calculateHowMuchLeftToNextRank(puzzlesCleared, totalNumberLevels, rank);
+        if (howMuchLeft == 0)
         {
             result = true;
         }
