@@ -217,8 +217,7 @@ public class StateManager
         for (int i = 0; i < maxNbLevels; i++)
         {
             int rand = UnityEngine.Random.Range(0, planetNameCollection.Length);
-            string planet_name = planetNameCollection[rand];
-            planetNames[i] = planet_name;
+            planetNames[i] = planetNameCollection[rand];
         }
 
         // Restores the global seed so other random draws don't repeat this sequence.
@@ -674,9 +673,8 @@ public class StateManager
         }
 
 
-        int temp = Instance.unlockedStars();
         // Up to three stars per level, counted over the current mode's planet totals.
-        labelUnlockedStars.text = string.Empty + temp + "/" + 3 * totalNumberLevels;
+        labelUnlockedStars.text = string.Empty + Instance.unlockedStars() + "/" + 3 * totalNumberLevels;
 
         labelHints.text = string.Empty + Instance.availableMagnets;
         labelStatics.text = string.Empty + Instance.availableStatics;
