@@ -373,8 +373,8 @@ public class PuzzleManager : MonoBehaviour
         {
             // Result codes 1 and 2 both go back to level select; any other value opens the system
             // scene with menu 1.
-            int options = StateManager.Instance.nextLevel();
-            switch (options)
+            int nextLevelResult = StateManager.Instance.nextLevel();
+            switch (nextLevelResult)
             {
                 case 1:
                     StateManager.Instance.levelSelectMenu = 0;
@@ -744,8 +744,8 @@ public class PuzzleManager : MonoBehaviour
         }
 	}
 private void showEnergy () {
-		float calculateEnergy = PuzzleProgression.calculateEnergy( );
-		int energy = ( int) calculateEnergy;
+		float rawEnergy = PuzzleProgression.calculateEnergy( );
+		int energy = ( int) rawEnergy;
 		string saveSpriteEnergyProgress = spriteEnergyProgress.spriteName  ;
 		// The energy value is truncated to an int from 0 to 10. 1 to 4 light one star, 5 to 8 two
 		// and 9 to 10 three; anything else, including 0 and negatives, falls to the default with
@@ -825,7 +825,7 @@ private void showEnergy () {
 		}
 		// The raw float is tested, not the truncated int, so 0.4 still shows the empty bar but
 		// does not end the level until it reaches 0 or below.
-		if ( calculateEnergy <= 0 ) {
+		if ( rawEnergy <= 0 ) {
 			energyOut ();
 		}
 	}
