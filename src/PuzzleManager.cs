@@ -543,7 +543,7 @@ public class PuzzleManager : MonoBehaviour
 		int index = UnityEngine.Random.Range(0,4);
 		labelLevel2.text = PuzzleTutorial.shortExp(index);
 		// The hint clears after 5 s of scaled time, so it stays on screen while timeScale is 0.
-		yield return new WaitForSeconds ( 5 );
+		yield return new WaitForSeconds ( timeTipsAppear );
 		labelLevel2.text = string.Empty;
 	}
 
