@@ -238,49 +238,49 @@ public class PuzzleManager : MonoBehaviour
 			Material planetMaterial = StateManager.Instance.planetMaterials[StateManager.Instance.currentLevel];
 			int choice = 0;
 			if(planetMaterial.name == "Planet_01") {
-				choice = 5;
+				choice = music_travelfar;
 			} else if( planetMaterial.name == "Planet_02" )
 			{
-				choice = 1;
+				choice = music_darksmile;
 			} else if( planetMaterial.name == "Planet_03")
 			{
-				choice = 4;
+				choice = music_slow;
 			} else if( planetMaterial.name =="Planet_04")
 			{
-				choice = 4;
+				choice = music_slow;
 			} else if( planetMaterial.name == "Planet_05")
 			{
-				choice = 0;
+				choice = music_bangin;
 			} else if( planetMaterial.name == "Planet_06")
 			{
-				choice = 6;
+				choice = music_watchem;
 			} else if( planetMaterial.name == "Planet_07")
 			{
-				choice= 2;
+				choice= music_goallin;
 			} else if (  planetMaterial.name == "Planet_08")
 			{
-				choice = 6;
+				choice = music_watchem;
 			} else if( planetMaterial.name == "Planet_09")
 			{
-				choice = 7;
+				choice = music_raw;
 			} else if( planetMaterial.name == "Planet_10")
 			{
-				choice = 1;
+				choice = music_darksmile;
 			} else if(  planetMaterial.name == "Planet_11")
 			{
-				choice = 0;
+				choice = music_bangin;
 			} else if( planetMaterial.name == "Planet_12")
 			{
-				choice = 3;
+				choice = music_pullup;
 			} else if( planetMaterial.name == "Planet_13")
 			{
-				choice = 3;
+				choice = music_pullup;
 			} else if (planetMaterial.name == "Planet_14")
 			{
-				choice = 5;
+				choice = music_travelfar;
 			} else if ( planetMaterial.name == "Planet_15")
 			{
-				choice = 4;
+				choice = music_slow;
 			}
 			changeMusic(choice);
         } else {
