@@ -163,8 +163,7 @@ public class PuzzleProgression
 
 	public static float getTimeLimit()
 	{
-		float timeBonus=-1;
-		return timeBonus;
+		return -1;
 	}
 
 	private static PuzzleFeatures createGalaxyProgression(int lev, int s)
