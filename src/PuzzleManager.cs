@@ -238,49 +238,49 @@ public class PuzzleManager : MonoBehaviour
 			Material planetMaterial = StateManager.Instance.planetMaterials[StateManager.Instance.currentLevel];
 			int choice = 0;
 			if(planetMaterial.name == "Planet_01") {
-				choice = 5;
+				choice = music_travelfar;
 			} else if( planetMaterial.name == "Planet_02" )
 			{
-				choice = 1;
+				choice = music_darksmile;
 			} else if( planetMaterial.name == "Planet_03")
 			{
-				choice = 4;
+				choice = music_slow;
 			} else if( planetMaterial.name =="Planet_04")
 			{
-				choice = 4;
+				choice = music_slow;
 			} else if( planetMaterial.name == "Planet_05")
 			{
-				choice = 0;
+				choice = music_bangin;
 			} else if( planetMaterial.name == "Planet_06")
 			{
-				choice = 6;
+				choice = music_watchem;
 			} else if( planetMaterial.name == "Planet_07")
 			{
-				choice= 2;
+				choice= music_goallin;
 			} else if (  planetMaterial.name == "Planet_08")
 			{
-				choice = 6;
+				choice = music_watchem;
 			} else if( planetMaterial.name == "Planet_09")
 			{
-				choice = 7;
+				choice = music_raw;
 			} else if( planetMaterial.name == "Planet_10")
 			{
-				choice = 1;
+				choice = music_darksmile;
 			} else if(  planetMaterial.name == "Planet_11")
 			{
-				choice = 0;
+				choice = music_bangin;
 			} else if( planetMaterial.name == "Planet_12")
 			{
-				choice = 3;
+				choice = music_pullup;
 			} else if( planetMaterial.name == "Planet_13")
 			{
-				choice = 3;
+				choice = music_pullup;
 			} else if (planetMaterial.name == "Planet_14")
 			{
-				choice = 5;
+				choice = music_travelfar;
 			} else if ( planetMaterial.name == "Planet_15")
 			{
-				choice = 4;
+				choice = music_slow;
 			}
 			changeMusic(choice);
         } else {
@@ -373,8 +373,8 @@ public class PuzzleManager : MonoBehaviour
         {
             // Result codes 1 and 2 both go back to level select; any other value opens the system
             // scene with menu 1.
-            int options = StateManager.Instance.nextLevel();
-            switch (options)
+            int nextLevelResult = StateManager.Instance.nextLevel();
+            switch (nextLevelResult)
             {
                 case 1:
                     StateManager.Instance.levelSelectMenu = 0;
@@ -543,7 +543,7 @@ public class PuzzleManager : MonoBehaviour
 		int index = UnityEngine.Random.Range(0,4);
 		labelLevel2.text = PuzzleTutorial.shortExp(index);
 		// The hint clears after 5 s of scaled time, so it stays on screen while timeScale is 0.
-		yield return new WaitForSeconds ( 5 );
+		yield return new WaitForSeconds ( timeTipsAppear );
 		labelLevel2.text = string.Empty;
 	}
 
@@ -744,8 +744,8 @@ public class PuzzleManager : MonoBehaviour
         }
 	}
 private void showEnergy () {
-		float calculateEnergy = PuzzleProgression.calculateEnergy( );
-		int energy = ( int) calculateEnergy;
+		float rawEnergy = PuzzleProgression.calculateEnergy( );
+		int energy = ( int) rawEnergy;
 		string saveSpriteEnergyProgress = spriteEnergyProgress.spriteName  ;
 		// The energy value is truncated to an int from 0 to 10. 1 to 4 light one star, 5 to 8 two
 		// and 9 to 10 three; anything else, including 0 and negatives, falls to the default with
@@ -825,7 +825,7 @@ private void showEnergy () {
 		}
 		// The raw float is tested, not the truncated int, so 0.4 still shows the empty bar but
 		// does not end the level until it reaches 0 or below.
-		if ( calculateEnergy <= 0 ) {
+		if ( rawEnergy <= 0 ) {
 			energyOut ();
 		}
 	}
@@ -1164,12 +1164,12 @@ private void showEnergy () {
     /// Sets the active state on the object and, recursively, on every descendant, so children
     /// turned off on their own are forced to the same state.
     /// </summary>
-    public void Activate(GameObject g, bool b)
+    public void Activate(GameObject target, bool isActive)
     {
-        g.SetActive(b);
-        for (int i = 0; i < g.transform.childCount; i++)
+        target.SetActive(isActive);
+        for (int i = 0; i < target.transform.childCount; i++)
         {
-            Activate(g.transform.GetChild(i).gameObject, b);
+            Activate(target.transform.GetChild(i).gameObject, isActive);
         }
     }
     public void checkIfFinished()

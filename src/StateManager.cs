@@ -217,8 +217,7 @@ public class StateManager
         for (int i = 0; i < maxNbLevels; i++)
         {
             int rand = UnityEngine.Random.Range(0, planetNameCollection.Length);
-            string planet_name = planetNameCollection[rand];
-            planetNames[i] = planet_name;
+            planetNames[i] = planetNameCollection[rand];
         }
 
         // Restores the global seed so other random draws don't repeat this sequence.
@@ -326,7 +325,7 @@ public class StateManager
 
         // Word-mode galaxies sit 9 slots after the spatial ones.
         if (mode == PuzzleMode.word)
-            galaxy += 9;
+            galaxy += maxNbGalaxys;
 
         return topLevelCleared[galaxy];
     }
@@ -430,16 +429,16 @@ public class StateManager
             lvl = maxNbLevels - 1;
         }
 
-        int cgal = currentGalaxy;
+        int galaxySlot = currentGalaxy;
         if (mode == PuzzleMode.word)
         {
-            cgal = cgal + 9;
+            galaxySlot = galaxySlot + maxNbGalaxys;
         }
         // topLevelCleared is not allocated here. loadState() must run first. The count only ever
         // rises.
-        if (topLevelCleared[cgal] <= lvl)
+        if (topLevelCleared[galaxySlot] <= lvl)
         {
-            topLevelCleared[cgal] = lvl;
+            topLevelCleared[galaxySlot] = lvl;
         }
 
         timeSpent += timePlayed;
@@ -511,10 +510,10 @@ public class StateManager
     {
 
         float rankSteps = calculateRankSteps(puzzlesCleared, totalNumberLevels);
-        float normalizedRank = calculateRankStepsConst(puzzlesCleared, totalNumberLevels);
+        float constRankSteps = calculateRankStepsConst(puzzlesCleared, totalNumberLevels);
 
         float fn = 1.0f + puzzlesCleared / rankSteps;
-        float fn1 = 1.0f + puzzlesCleared / normalizedRank;
+        float fn1 = 1.0f + puzzlesCleared / constRankSteps;
 
 
         // The extra (fn1 - fn) term pushes the rank above the linear one. Clamping holds it at 17
@@ -552,8 +551,8 @@ public class StateManager
         // Linear scan that calls calculateRank once per remaining level.
         for (int i = puzzlesCleared + 1; i < totalNumberLevels; i++)
         {
-            int c = calculateRank(i, totalNumberLevels);
-            if (c > currentRank)
+            int rank = calculateRank(i, totalNumberLevels);
+            if (rank > currentRank)
             {
                 return i - puzzlesCleared;
             }
@@ -584,8 +583,8 @@ public class StateManager
         }
 
         int rank = calculateRank(puzzlesCleared, totalNumberLevels);
-        int completeness = calculateHowMuchLeftToNextRank(puzzlesCleared, totalNumberLevels, rank);
-        if (completeness == 0)
+        int howMuchLeft = calculateHowMuchLeftToNextRank(puzzlesCleared, totalNumberLevels, rank);
+        if (howMuchLeft == 0)
         {
             result = true;
         }
@@ -674,9 +673,8 @@ public class StateManager
         }
 
 
-        int temp = Instance.unlockedStars();
         // Up to three stars per level, counted over the current mode's planet totals.
-        labelUnlockedStars.text = string.Empty + temp + "/" + 3 * totalNumberLevels;
+        labelUnlockedStars.text = string.Empty + Instance.unlockedStars() + "/" + 3 * totalNumberLevels;
 
         labelHints.text = string.Empty + Instance.availableMagnets;
         labelStatics.text = string.Empty + Instance.availableStatics;
