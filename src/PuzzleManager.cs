@@ -1164,12 +1164,12 @@ private void showEnergy () {
     /// Sets the active state on the object and, recursively, on every descendant, so children
     /// turned off on their own are forced to the same state.
     /// </summary>
-    public void Activate(GameObject target, bool isActive)
+    public void Activate(GameObject g, bool b)
     {
-        target.SetActive(isActive);
-        for (int i = 0; i < target.transform.childCount; i++)
+        g.SetActive(b);
+        for (int i = 0; i < g.transform.childCount; i++)
         {
-            Activate(target.transform.GetChild(i).gameObject, isActive);
+            Activate(g.transform.GetChild(i).gameObject, b);
         }
     }
     public void checkIfFinished()
